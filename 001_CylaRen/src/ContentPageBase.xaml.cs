@@ -504,4 +504,15 @@ namespace CylaRen
             return idInfos;
         }
     }
+
+    // Values pages assign to ContentPageBase.BackButtonStyle.
+    public static class eContentPageBackButtonStyle
+    {
+        public const int WhiteStroke = 10;
+    }
+
+    public static class BackButtonStyle_
+    {
+        public const int BackPrevious = 10;
+    }
 }

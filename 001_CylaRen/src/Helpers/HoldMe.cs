@@ -293,7 +293,7 @@ namespace CylaRen.Helpers
                 {
                     linearGradientBrush = new SfLinearGradientBrush
                     {
-                        GradientStops = new GradientStopCollection
+                        GradientStops = new Syncfusion.XForms.Graphics.GradientStopCollection
                         {
                             new SfGradientStop{ Color = Color.FromHex("#989999"), Offset = 0.0
                         },
@@ -330,7 +330,7 @@ namespace CylaRen.Helpers
                 {
                     purpleDividerGradientBrush = new SfLinearGradientBrush
                     {
-                        GradientStops = new GradientStopCollection
+                        GradientStops = new Syncfusion.XForms.Graphics.GradientStopCollection
                         {
                             new SfGradientStop{ Color = Color.FromHex("#D675DA"), Offset = 0.0
                         },
@@ -351,7 +351,7 @@ namespace CylaRen.Helpers
                 {
                     greyDividerGradientBrush = new SfLinearGradientBrush
                     {
-                        GradientStops = new GradientStopCollection
+                        GradientStops = new Syncfusion.XForms.Graphics.GradientStopCollection
                         {
                             new SfGradientStop{ Color = Color.FromHex("#6478A1"), Offset = 0.0
                         },
@@ -373,7 +373,7 @@ namespace CylaRen.Helpers
                     // Both stops use the same color, so this renders as a flat fill.
                     blueDividerGradientBrush = new SfLinearGradientBrush
                     {
-                        GradientStops = new GradientStopCollection
+                        GradientStops = new Syncfusion.XForms.Graphics.GradientStopCollection
                         {
                             new SfGradientStop{ Color = Color.FromHex("#04044A"), Offset = 0.0
                         },
@@ -793,6 +793,7 @@ namespace CylaRen.Helpers
         }
 
         List<AssetInfo> _allAssetInfoInfoList { get; set; }
+        internal void ResetAssetCache() { _allAssetInfoInfoList = null; }
         internal async Task<List<AssetInfo>> GetAllAssetsAsync()
         {
             if (_allAssetInfoInfoList == null)

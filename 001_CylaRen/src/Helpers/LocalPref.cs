@@ -29,6 +29,14 @@ namespace CylaRen.Helpers
         const string KeyLanguageCode = "_languagecode_";
         const string KeyCountryCode = "_countrycode_";
 
+        // Language codes as LanguageCode stores them, and the "no category" value.
+        public const string LANGUAGE_CODE_en_US = "en-US";
+        public const string LANGUAGE_CODE_zh_CN = "zh-CN";
+        public const string LANGUAGE_CODE_es_ES = "es-ES";
+        public const string LANGUAGE_CODE_fr_FR = "fr-FR";
+        public const string LANGUAGE_CODE_ko_KR = "ko-KR";
+        public const string CATEGORY_NA = "NA";
+
         public static void SetIsLoggedIn(bool isLoggedIn)
         {
             Preferences.Set(KeyIsLoggedIn, isLoggedIn);

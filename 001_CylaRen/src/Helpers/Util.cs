@@ -29,7 +29,7 @@ namespace CylaRen.Helpers
         /// <summary>
         /// False for null, empty, whitespace only, or "NA" in any case.
         /// </summary>
-        public static bool NotEmptyNotNA(string inStr)
+        public static bool NotEmptyNotNA(this string inStr)
         {
             if (string.IsNullOrEmpty(inStr) == false &&
                 string.IsNullOrWhiteSpace(inStr) == false &&
@@ -43,7 +43,7 @@ namespace CylaRen.Helpers
         /// <summary>
         /// Unlike NotEmptyNotNA, a whitespace-only string is not counted as empty here.
         /// </summary>
-        public static bool EmptyOrNA(string inStr)
+        public static bool EmptyOrNA(this string inStr)
         {
             if (string.IsNullOrEmpty(inStr) == true ||
                 string.Compare(inStr, "NA", StringComparison.CurrentCultureIgnoreCase) == 0)
@@ -79,7 +79,7 @@ namespace CylaRen.Helpers
         /// The trimmed value is returned, but the "NA" test runs on the untrimmed input, so " NA "
         /// becomes "NA" rather than empty. Null and empty come back unchanged.
         /// </summary>
-        public static string NAToEmpty(string inString)
+        public static string NAToEmpty(this string inString)
         {
             string outString = inString;
             if (string.IsNullOrEmpty(inString) == false)
@@ -123,7 +123,7 @@ namespace CylaRen.Helpers
         /// <summary>
         /// Two null or empty strings are never equal here, even to each other.
         /// </summary>
-        public static bool IsSameStringIgnoreCase(string str1, string str2)
+        public static bool IsSameStringIgnoreCase(this string str1, string str2)
         {
             if (string.IsNullOrEmpty(str1) == false &&
                 string.IsNullOrEmpty(str2) == false &&

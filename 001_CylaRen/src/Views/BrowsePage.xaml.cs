@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using CylaRen.Controls;
 using CylaRen.Helpers;
 using CylaRen.Localize;
-using CylaRen.Modals;
 using CylaRen.Models;
 using CylaRen.Services;
 

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using CylaRen.Controls;
 using CylaRen.Helpers;
 using CylaRen.Models;
-using CylaRen.ViewModels;
 using Syncfusion.XForms.Border;
 using Xamarin.Essentials;
 using Xamarin.Forms;

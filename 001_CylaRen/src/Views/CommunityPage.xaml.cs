@@ -4,7 +4,6 @@ using Syncfusion.XForms.EffectsView;
 using CylaRen.Controls;
 using CylaRen.Helpers;
 using CylaRen.Localize;
-using CylaRen.Modals;
 using CylaRen.Models;
 
 namespace CylaRen.Views

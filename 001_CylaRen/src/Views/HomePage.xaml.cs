@@ -6,7 +6,6 @@ using Acr.UserDialogs;
 using Microsoft.AppCenter.Analytics;
 using OneSignalSDK.Xamarin;
 using OneSignalSDK.Xamarin.Core;
-using OneSignalSDK.Xamarin.Core.OneSignalSDKInternal;
 using CylaRen.Controls;
 using CylaRen.DB;
 using CylaRen.Localize;
@@ -116,7 +115,7 @@ namespace CylaRen.Views
                 imageBackground.Opacity = 0.3;
                 backgroundImageName = "pp_home_750x900.png";
             }
-            imageBackground.Source = ImageSource.FromResource("CylaRen.Images.Views." + backgroundImageName, null);
+            imageBackground.Source = ImageSource.FromResource("CylaRen.Images.Views." + backgroundImageName);
 
 
 
@@ -281,7 +280,7 @@ namespace CylaRen.Views
                 // The US or UK social page is chosen from a stored preference.
                 var weblink = LocalPref.GetIsSocialNetworkUS() ? "https://www.facebook.com/examplebrandus" : "https://www.facebook.com/examplebranduk"; 
 
-                await Navigation.PushAsync(new WebViewPage("Facebook", weblink, 10, isEnableUrlChangingDetection: true));
+                await Navigation.PushAsync(new WebViewPage("Facebook", weblink, 10, hasNavigation: true));
                 await AnalyticsAppTrackingAsync("OnHome_HeroSpace_Facebook", "HomeSocialIcon", "Facebook", "Facebook", "Facebook", "Facebook", "Facebook", "Facebook");
             }
         }
@@ -292,7 +291,7 @@ namespace CylaRen.Views
             {
                 var weblink = LocalPref.GetIsSocialNetworkUS() ? "https://twitter.com/examplebrandus" : "https://twitter.com/examplebrand?lang=en";
 
-                await Navigation.PushAsync(new WebViewPage("Twitter", weblink, 10, isEnableUrlChangingDetection: true));
+                await Navigation.PushAsync(new WebViewPage("Twitter", weblink, 10, hasNavigation: true));
                 await AnalyticsAppTrackingAsync("OnHome_HeroSpace_Twitter", "HomeSocialIcon", "Twitter", "Twitter", "Twitter", "Twitter", "Twitter", "Twitter");
             }
         }
@@ -303,7 +302,7 @@ namespace CylaRen.Views
             {
                 var weblink = LocalPref.GetIsSocialNetworkUS() ? "https://www.instagram.com/examplebrandus/?hl=en" : "https://www.instagram.com/examplebranduk/";
 
-                await Navigation.PushAsync(new WebViewPage("Instagram", weblink, 10, isEnableUrlChangingDetection: true));
+                await Navigation.PushAsync(new WebViewPage("Instagram", weblink, 10, hasNavigation: true));
                 await AnalyticsAppTrackingAsync("OnHome_HeroSpace_Instagram", "HomeSocialIcon", "Instagram", "Instagram", "Instagram", "Instagram", "Instagram", "Instagram");
             }
         }
@@ -312,7 +311,7 @@ namespace CylaRen.Views
         {
             if(sender is Image)
             {
-                await Navigation.PushAsync(new WebViewPage("YouTube", "https://www.youtube.com/channel/EXAMPLE_CHANNEL_ID?view_as=subscriber", 10, isEnableUrlChangingDetection: true));
+                await Navigation.PushAsync(new WebViewPage("YouTube", "https://www.youtube.com/channel/EXAMPLE_CHANNEL_ID?view_as=subscriber", 10, hasNavigation: true));
                 await AnalyticsAppTrackingAsync("OnHome_HeroSpace_YouTube", "HomeSocialIcon", "Youtube", "YouTube", "YouTube", "YouTube", "YouTube", "YouTube");
             }
         }
@@ -511,7 +510,7 @@ namespace CylaRen.Views
                     {
                         using (UserDialogs.Instance.Loading("", null, null, true))
                         {
-                            await Navigation.PushAsync(new PlaylistPage(sortedPlayList, imageEx.Tag as PlaylistHeaderInfo, categoryName: "Plate", badgeCount: 10));
+                            await Navigation.PushAsync(new PlaylistPage(sortedPlayList, imageEx.Tag as PlaylistHeaderInfo, productID: "Plate", backButtonStyle: 10));
                         }
 
                         #region Analytics
@@ -519,7 +518,7 @@ namespace CylaRen.Views
                         var assetInfo = sortedPlayList[0];
                         var field1CategoryName = GetCategoryNameEnglish(assetInfo.CategoryNameID);
 
-                        await AnalyticsAppTrackingAsync("OnHome_" + assetInfo.CategoryID + "_PlaylistIcon", assetInfo.CategoryID, categoryName: "Home",
+                        await AnalyticsAppTrackingAsync("OnHome_" + assetInfo.CategoryID + "_PlaylistIcon", assetInfo.CategoryID, fromPageName: "Home",
                             "HomePlaylistIcon", "Playlist", "Playlist", assetInfo.FilterTagID, field1CategoryName);
                         // Analytics-Passing-Parameters
                         #endregion
@@ -582,14 +581,14 @@ namespace CylaRen.Views
                             // sortedPlayList is non-empty here because each built chip's playlist
                             // holds at least one asset.
                             var firstAssetInfo = sortedPlayList[0];
-                            await AnalyticsAppTrackingAsync("OnHome_" + firstAssetInfo.CategoryID + "_ChipMore", firstAssetInfo.CategoryID, categoryName: "Home",
+                            await AnalyticsAppTrackingAsync("OnHome_" + firstAssetInfo.CategoryID + "_ChipMore", firstAssetInfo.CategoryID, fromPageName: "Home",
                                 tapLocationOnHome, "Playlist", "Playlist", firstAssetInfo.FilterTagID, GetCategoryNameEnglish(firstAssetInfo.CategoryNameID));
                         }
                         else if (isTappedOn3DotsMoreChip)
                         {
                             var tapLocationOnHome = "HomeChip3DotsMore";
                             var firstAssetInfo = sortedPlayList[0];
-                            await AnalyticsAppTrackingAsync("OnHome_" + firstAssetInfo.CategoryID + "_Chip3DotsMore", firstAssetInfo.CategoryID, categoryName: "Home",
+                            await AnalyticsAppTrackingAsync("OnHome_" + firstAssetInfo.CategoryID + "_Chip3DotsMore", firstAssetInfo.CategoryID, fromPageName: "Home",
                                 tapLocationOnHome, "Playlist", "Playlist", firstAssetInfo.FilterTagID, GetCategoryNameEnglish(firstAssetInfo.CategoryNameID));
                         }
                         //Analytics-Code
@@ -606,7 +605,7 @@ namespace CylaRen.Views
 
                             //Analytics-Code
                             var tapLocationOnHome = "HomeChip";
-                            await AnalyticsAppTrackingAsync("OnHome_" + assetInfo.CategoryID + "_ChipImage", assetInfo.CategoryID, categoryName: "Home",
+                            await AnalyticsAppTrackingAsync("OnHome_" + assetInfo.CategoryID + "_ChipImage", assetInfo.CategoryID, fromPageName: "Home",
                                 tapLocationOnHome, "Details", "Details", assetInfo.FilterTagID, assetInfo.VideoName);
                             //Analytics-Code
                         }
@@ -631,7 +630,7 @@ namespace CylaRen.Views
                         //Analytics-Code
                         var tapLocationOnHome = "HomeChipPlayVideoButton";
                         await AnalyticsAppTrackingAsync("OnHome_" + assetInfo.CategoryID + "_ChipPlayVideo", assetInfo.CategoryID,
-                           categoryName: "Home", tapLocationOnHome, "PlayVideo", "PlayVideoButton", assetInfo.VideoID, assetInfo.VideoName);
+                           fromPageName: "Home", tapLocationOnHome, "PlayVideo", "PlayVideoButton", assetInfo.VideoID, assetInfo.VideoName);
                         //Analytics-Code
                     }
                 }
@@ -759,15 +758,15 @@ namespace CylaRen.Views
             if (Util.IsSameStringIgnoreCase(ellipsisColor, "white"))
             {
                 
-                dotImage01.Source = ImageSource.FromResource(imagePathResource + "dotwhite_24dp.png", null);
-                dotImage02.Source = ImageSource.FromResource(imagePathResource + "dotwhite_24dp.png", null);
-                dotImage03.Source = ImageSource.FromResource(imagePathResource + "dotwhite_24dp.png", null);
+                dotImage01.Source = ImageSource.FromResource(imagePathResource + "dotwhite_24dp.png");
+                dotImage02.Source = ImageSource.FromResource(imagePathResource + "dotwhite_24dp.png");
+                dotImage03.Source = ImageSource.FromResource(imagePathResource + "dotwhite_24dp.png");
             }
             else if (Util.IsSameStringIgnoreCase(ellipsisColor, "black"))
             {
-                dotImage01.Source = ImageSource.FromResource(imagePathResource + "dotblack_24dp.png", null);
-                dotImage02.Source = ImageSource.FromResource(imagePathResource + "dotblack_24dp.png", null);
-                dotImage03.Source = ImageSource.FromResource(imagePathResource + "dotblack_24dp.png", null);
+                dotImage01.Source = ImageSource.FromResource(imagePathResource + "dotblack_24dp.png");
+                dotImage02.Source = ImageSource.FromResource(imagePathResource + "dotblack_24dp.png");
+                dotImage03.Source = ImageSource.FromResource(imagePathResource + "dotblack_24dp.png");
             }
 
             var stackLayout = new StackLayout()
@@ -868,11 +867,11 @@ namespace CylaRen.Views
             {
                 if (aiList.Count > 1)
                 {
-                    await Navigation.PushAsync(new PlaylistPage(aiList, playlistHeaderInfo, categoryName: "Plate", badgeCount: 10));
+                    await Navigation.PushAsync(new PlaylistPage(aiList, playlistHeaderInfo, productID: "Plate", backButtonStyle: 10));
                 }
                 else if (aiList.Count == 1)
                 {
-                    await Navigation.PushAsync(new DetailsPage(aiList[0], aiList, badgeCount: 11));
+                    await Navigation.PushAsync(new DetailsPage(aiList[0], aiList, backButtonStyle: 11));
                 }
             }
         }
@@ -2455,7 +2454,7 @@ namespace CylaRen.Views
                     HoldMe.At.AppMainPage.SelectedItem = HoldMe.At.AppMainPage.Children[3];
                     break;
                 case "DetailsPage":
-                    await Navigation.PushAsync(new DetailsPage());
+                    await Navigation.PushAsync(new DetailsPage(null));
                     break;
                 case "PlaylistPage":
                     GoToPlaylist(pushNotificationType, pageName);

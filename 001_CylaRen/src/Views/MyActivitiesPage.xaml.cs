@@ -321,15 +321,15 @@ namespace CylaRen.Views
             string resourcePrefix = "CylaRen.Images.";
             if (Util.IsSameStringIgnoreCase(ellipsisColor, "white"))
             {
-                image1stDot.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png", null);
-                image2ndDot.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png", null);
-                image3rdDot.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png", null);
+                image1stDot.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png");
+                image2ndDot.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png");
+                image3rdDot.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png");
             }
             else if (Util.IsSameStringIgnoreCase(ellipsisColor, "black"))
             {
-                image1stDot.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png", null);
-                image2ndDot.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png", null);
-                image3rdDot.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png", null);
+                image1stDot.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png");
+                image2ndDot.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png");
+                image3rdDot.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png");
             }
 
             var stackLayout = new StackLayout { Orientation = StackOrientation.Horizontal, 

@@ -139,7 +139,7 @@ namespace CylaRen.Views
             // Threshold in seconds when no app info is loaded; a view is reported only if it
             // lasted strictly longer than this.
             int seconds = 5;
-            AppInfo appInfo = HoldMe.At.PPAppInfo;
+            Models.AppInfo appInfo = HoldMe.At.PPAppInfo;
             if (appInfo != null)
             {
                 seconds = appInfo.PageViewedDuration;

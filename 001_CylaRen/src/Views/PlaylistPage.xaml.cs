@@ -213,7 +213,7 @@ namespace CylaRen.Views
                     // The square image size given to every card, in device-independent units.
                     int imageWidthHeight = 120;
 
-                    BuildCardViewChips builder = new BuildCardViewChips(aiList: aiList, imageWidthHeight: imageWidthHeight);
+                    BuildCardViewChips builder = new BuildCardViewChips(assetInfoList: aiList, chipHeight: imageWidthHeight);
                     if (builder != null)
                     {
                         List<CardViewChip> cardViewCollection = builder.CardViewCollection;

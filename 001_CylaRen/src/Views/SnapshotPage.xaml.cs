@@ -172,7 +172,7 @@ namespace CylaRen.Views
                         {
                             if (assetInfo != null)
                             {
-                                await Navigation.PushAsync(new DetailsPage(assetInfo, pageId: PageId.MEPAGE));
+                                await Navigation.PushAsync(new DetailsPage(assetInfo));
 
                                 // Analytics is sent only for assets with a real video URL, so
                                 // placeholder chips are not tracked.
@@ -336,7 +336,7 @@ namespace CylaRen.Views
                 }
                 else if (aiList.Count == 1)
                 {
-                    await Navigation.PushAsync(new DetailsPage(aiList[0], aiList, pageId: PageId.MEPAGE));
+                    await Navigation.PushAsync(new DetailsPage(aiList[0], aiList));
                 }
             }
         }

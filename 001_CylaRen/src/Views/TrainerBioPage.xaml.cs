@@ -964,7 +964,7 @@ namespace CylaRen.Views
             {
                 if (aiList.Count > 0)
                 {
-                    BuildCardViewChips cardViewChipsSection = new BuildCardViewChips(aiList, chipWidth: 100, assetInfoPlaylist, playlistHeaderInfo);
+                    BuildCardViewChips cardViewChipsSection = new BuildCardViewChips(aiList, chipHeight: 100, assetInfoPlaylist, playlistHeaderInfo);
                     if (cardViewChipsSection != null)
                     {
                         List<CardViewChip> cardViewCollection = cardViewChipsSection.CardViewCollection;

@@ -4,7 +4,6 @@ using System.Reflection;
 
 using Acr.UserDialogs;
 
-using CylaRen.Interfaces;
 using CylaRen.Models;
 using CylaRen.Services;
 

@@ -273,7 +273,7 @@ namespace CylaRen.Views.Account
                     VerticalOptions = LayoutOptions.Center,
                     AlignContent = FlexAlignContent.SpaceAround,
                     JustifyContent = FlexJustify.SpaceAround,
-                    AlignItems = FlexAlignItems.SpaceAround
+                    AlignItems = FlexAlignItems.Center
                 }
             };
             chipGroup2.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalTone, _goalTone));
@@ -307,7 +307,7 @@ namespace CylaRen.Views.Account
                     VerticalOptions = LayoutOptions.Center,
                     AlignContent = FlexAlignContent.SpaceAround,
                     JustifyContent = FlexJustify.SpaceAround,
-                    AlignItems = FlexAlignItems.SpaceAround
+                    AlignItems = FlexAlignItems.Center
                 }
             };
             chipGroup3.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassStretch, _favoriteStretch));

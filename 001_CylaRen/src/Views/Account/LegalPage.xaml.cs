@@ -80,7 +80,7 @@ namespace CylaRen.Views.Account
 					AppResources.TermsOfService,
 					urlAddress,
 					backButtonStyle: 10,
-					loadUrlFromLocalhost: true));
+					hasNavigation: true));
 			}
 		}
 

@@ -60,7 +60,7 @@ namespace CylaRen.Views.Account
 
         async void OnLanguageToobarItem_Clicked(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(new CustomNavigationPage(new SelectLanguagePage()));
+            await Navigation.PushAsync(new SelectLanguagePage());
         }
 
         async void OnSignUpButtonClicked(object sender, EventArgs e)

@@ -3,7 +3,6 @@ using CylaRen.Helpers;
 using CylaRen.Localize;
 using CylaRen.Models;
 using CylaRen.Services;
-using CylaRen.ViewModels;
 using Xamarin.Forms;
 using System.Linq;
 using System.Threading.Tasks;
