@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using CylaRen.Host.Platform;
+using Xamarin.Forms;
 
 namespace CylaRen.Tests
 {
@@ -20,6 +24,25 @@ namespace CylaRen.Tests
             Directory.CreateDirectory(DataFolder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
             File.WriteAllBytes(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "QuareMexLocalDB.db3"), new byte[0]);
+        }
+
+        /// <summary>
+        /// Runs work with this thread as the app's UI thread, on the host's platform set-up, and
+        /// pumps it until the work is done.
+        /// </summary>
+        public static void OnMainLoop(Func<Task> work)
+        {
+            HeadlessPlatform.Init();
+            var loop = new MainLoop();
+            SynchronizationContext.SetSynchronizationContext(loop);
+            Device.PlatformServices = new HeadlessPlatformServices(loop, Device.Android);
+            Task task = work();
+            if (!loop.RunUntil(() => task.IsCompleted, 30000))
+            {
+                throw new TimeoutException("the work did not finish on the main loop");
+            }
+
+            task.GetAwaiter().GetResult();
         }
     }
 }

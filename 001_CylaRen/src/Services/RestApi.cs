@@ -14,9 +14,10 @@ using Newtonsoft.Json;
 namespace CylaRen.Services
 {
     /// <summary>
-    /// The app's client of its REST backend. Every method answers null, false or an empty list on a
-    /// network, HTTP or parse failure and never throws to its caller. JSON names are the models'
-    /// property names. The access token of the signed-in user goes as a Bearer header.
+    /// The app's client of its REST backend. No method throws to its caller: a network, HTTP or
+    /// parse failure answers null or false (a list is empty only when the server has no rows).
+    /// JSON names are the models' property names. The signed-in user's access token goes as a
+    /// Bearer header.
     /// </summary>
     public class RestApi
     {
@@ -176,7 +177,7 @@ namespace CylaRen.Services
             }
             HttpResponseMessage resp = isNewUser
                 ? await SendAsync(HttpMethod.Post, "api/users", user)
-                : await SendAsync(HttpMethod.Put, UserPath(user.UserID), user, LocalPref.GetAccessToken());
+                : await SendAsync(HttpMethod.Put, UserPath(user.UserID), user);
             UserInfoResponse uir = Succeeded(await ReadUserAsync(resp));
             if (uir != null)
             {
@@ -273,7 +274,7 @@ namespace CylaRen.Services
                 Goals = pending.Goals,
                 FavoriteClasses = pending.FavoriteClasses
             };
-            UserInfoResponse uir = Succeeded(await ReadUserAsync(await SendAsync(HttpMethod.Put, UserPath(userId) + "/about", body, LocalPref.GetAccessToken())));
+            UserInfoResponse uir = Succeeded(await ReadUserAsync(await SendAsync(HttpMethod.Put, UserPath(userId) + "/about", body)));
             if (uir != null)
             {
                 HoldMe.At.SetUserInfoResponse(uir);
@@ -438,7 +439,7 @@ namespace CylaRen.Services
             {
                 return null;
             }
-            HttpResponseMessage resp = await SendAsync(HttpMethod.Post, UserPath(ui.UserID) + path, body, LocalPref.GetAccessToken());
+            HttpResponseMessage resp = await SendAsync(HttpMethod.Post, UserPath(ui.UserID) + path, body);
             if (IsOk(resp))
             {
                 UserInfoResponse fresh = await GetUserByUserIdAsync(ui.UserID);
@@ -460,9 +461,18 @@ namespace CylaRen.Services
         }
 
         /// <summary>
-        /// The response, its body read, or null when the server could not be reached in time.
+        /// A request with the signed-in user's access token.
         /// </summary>
-        async Task<HttpResponseMessage> SendAsync(HttpMethod method, string path, object body, string accessToken = null)
+        Task<HttpResponseMessage> SendAsync(HttpMethod method, string path, object body)
+        {
+            return SendAsync(method, path, body, LocalPref.GetAccessToken());
+        }
+
+        /// <summary>
+        /// The response, its body read, or null when the server could not be reached in time.
+        /// A token that is null, empty or "NA" is not sent.
+        /// </summary>
+        async Task<HttpResponseMessage> SendAsync(HttpMethod method, string path, object body, string accessToken)
         {
             try
             {
