@@ -844,10 +844,10 @@ namespace CylaRen.Views
         private void ClearAll()
         {
             //Clear-BodyScrollViewContent
-            _stackContentRecommended.Children.Clear();
-            _stackContentHomeUser.Children.Clear();
-            _stackContentTVP.Children.Clear();
-            _stackContentCoachTrainer.Children.Clear();
+            _stackContentRecommended?.Children.Clear();
+            _stackContentHomeUser?.Children.Clear();
+            _stackContentTVP?.Children.Clear();
+            _stackContentCoachTrainer?.Children.Clear();
 
             //Clear-BodyStackContent
             stackLayoutCoachTrainer.Children.Clear();

@@ -1,0 +1,94 @@
+using System;
+using System.Reflection;
+using System.Threading.Tasks;
+using CylaRen.Helpers;
+using CylaRen.Host;
+using CylaRen.Host.Platform;
+using CylaRen.Models;
+using CylaRen.Services;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace CylaRen.Tests
+{
+    [CollectionDefinition(AppTestBase.Collection)]
+    public class AppCollection : ICollectionFixture<TestServer>
+    {
+    }
+
+    /// <summary>
+    /// Drives the real App as the host joins it (stubs/CylaRen.Host), against one backend
+    /// stand-in shared by the tests of this collection; each test makes its own account.
+    /// </summary>
+    [Collection(Collection)]
+    public abstract class AppTestBase : IDisposable
+    {
+        public const string Collection = "app";
+
+        protected AppTestBase(TestServer server)
+        {
+            Server = server;
+        }
+
+        protected TestServer Server { get; }
+
+        protected HeadlessApp App { get; private set; }
+
+        /// <summary>
+        /// Starts the app as a restart does: the process's memory (HoldMe) is gone, the stored
+        /// preferences and the database file stay.
+        /// </summary>
+        protected HeadlessApp Start()
+        {
+            App?.Dispose();
+            typeof(HoldMe).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            App = AndroidHead.Start(Server.Server.BaseUrl);
+            return App;
+        }
+
+        /// <summary>Starts the app with no session stored.</summary>
+        protected HeadlessApp StartSignedOut()
+        {
+            Preferences.Clear();
+            return Start();
+        }
+
+        /// <summary>
+        /// Makes an account on the backend, stores its session as sign-up does, and starts the
+        /// app; the app's catalogue sync is let finish. Returns the e-mail.
+        /// </summary>
+        protected string StartSignedIn(string password = "Secret123")
+        {
+            Preferences.Clear();
+            string email = NewEmail();
+            var user = new UserInfo { UserID = email, Email = email, NameFull = "Ada Lovelace", UserType = "Home User", Password = FileCryptor.GetInstance.EncryptDES(password) };
+            var resp = Task.Run(() => RestApi.Instance.RegisterUserAsync(user, true)).GetAwaiter().GetResult();
+            LocalPref.SetUserID(email);
+            LocalPref.UserEmail = email;
+            LocalPref.FullName = resp.NameFull;
+            LocalPref.SetUserType(resp.UserType);
+            LocalPref.SetAccessToken(resp.AccessToken);
+            LocalPref.SetIsLoggedIn(true);
+            Start().Wait();
+            return email;
+        }
+
+        protected static string NewEmail()
+        {
+            return "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+        }
+
+        /// <summary>Runs a typed touch and fails on what the app threw meanwhile.</summary>
+        protected string Do(string line)
+        {
+            string screen = App.Do(line);
+            Assert.Empty(App.Errors);
+            return screen;
+        }
+
+        public void Dispose()
+        {
+            App?.Dispose();
+        }
+    }
+}
