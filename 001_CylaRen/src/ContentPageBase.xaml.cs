@@ -279,10 +279,11 @@ namespace CylaRen
                         else
                         {
                             // A new day bucket starts with a ViewCount of 1 and this view's
-                            // duration.
+                            // duration and video id.
                             ssi = new SnapshotInfo();
                             ssi.ViewCount++;
                             ssi.ViewDuration = Math.Round(uvi.ViewDuration, 2);
+                            ssi.VideoIDs.Add(uvi.VideoID);
 
                             diSnapshotInfo.Add(dtOnlyUSC, ssi);
                         }
@@ -495,8 +496,8 @@ namespace CylaRen
             //Order by Sequence
             List<IDInfo> idInfos = new List<IDInfo>();
             // OrderBy is stable, so entries with equal Sequence keep their order from the
-            // database.
-            foreach (var q in qtagnames.OrderBy(idInfo => idInfo.Sequence))
+            // database. A trainer with no tagged classes here (null from AppDB) gives no tags.
+            foreach (var q in (qtagnames ?? new List<IDInfo>()).OrderBy(idInfo => idInfo.Sequence))
             {
                 idInfos.Add(q);
             }

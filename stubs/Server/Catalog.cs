@@ -53,6 +53,45 @@ namespace CylaRen.Server
             }
         }
 
+        /// <summary>
+        /// Removes the asset rows of this VideoID and CategoryID (to undo AddAsset).
+        /// </summary>
+        public void RemoveAsset(string videoID, string categoryID)
+        {
+            lock (_lock)
+            {
+                var assets = _data["Assets"].AsArray();
+                foreach (var row in assets.Where(a => (string)a["VideoID"] == videoID && (string)a["CategoryID"] == categoryID).ToList())
+                {
+                    assets.Remove(row);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds a trainer row, given with the fields of catalog.json's "Trainers" entries; RemoveTrainer
+        /// undoes it. Change Version too so that the app syncs.
+        /// </summary>
+        public void AddTrainer(JsonObject trainer)
+        {
+            lock (_lock)
+            {
+                _data["Trainers"].AsArray().Add(trainer.DeepClone());
+            }
+        }
+
+        public void RemoveTrainer(string id)
+        {
+            lock (_lock)
+            {
+                var trainers = _data["Trainers"].AsArray();
+                foreach (var row in trainers.Where(t => (string)t["ID"] == id).ToList())
+                {
+                    trainers.Remove(row);
+                }
+            }
+        }
+
         public JsonNode AppInfo
         {
             get { lock (_lock) { return _data["AppInfo"].DeepClone(); } }

@@ -28,7 +28,7 @@ namespace CylaRen.Tests
 
             var tabs = Assert.IsType<MainPage>(App.VisiblePages()[1]);
             Assert.Equal("Home", tabs.CurrentPage.Title);
-            Assert.True(App.WaitFor("Full Body Wake-Up"), App.Screen());
+            Assert.True(App.WaitFor("Vibration Science"), App.Screen());
             string screen = App.Screen();
             foreach (string section in new[] { "Recommended for You", "Targeted Vibration Products", "For Coaches and Trainers" })
             {

@@ -286,9 +286,9 @@ namespace CylaRen.Helpers
             {
                 DateTime timeUTC = DateTime.UtcNow;
                 // Fixed 5 hour offset from UTC with no daylight saving adjustment, formatted in
-                // the current culture.
+                // the invariant culture (month/day/year), as the weekly snapshot's day key reads it.
                 timeUTC = timeUTC.AddHours(-5);
-                return timeUTC.ToString();
+                return timeUTC.ToString(CultureInfo.InvariantCulture);
             }
         }
 

@@ -1763,17 +1763,17 @@ namespace CylaRen.Views
         }
 
         /// <summary>
-        /// Chips are replaced only when the trainer has at least one tag. An empty or null result
-        /// leaves the previous chips in place, and that result is returned as it is.
+        /// The chips are replaced by the trainer's tags; a trainer with none leaves no chips. The
+        /// result is returned as it is.
         /// </summary>
         async Task<List<IDInfo>> DoBuildSectionFilterTags(SfChipGroup sfChipGroup, Color chipTextColor, Color chipBackgroundColor,
               string trainerID, string categoryID = "NA")
         {
             var idInfoList = await DoGetFilterTagNamesByTrainer(trainerID, categoryID);
 
+            sfChipGroup.Items.Clear();
             if (idInfoList != null && idInfoList.Count > 0)
             {
-                sfChipGroup.Items.Clear();
                 foreach (var idInfo in idInfoList)
                 {
                     var chip = new FilterChip(Util.NAToEmpty(idInfo.Name))

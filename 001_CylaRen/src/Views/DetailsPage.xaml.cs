@@ -290,6 +290,10 @@ namespace CylaRen.Views
 			base.OnAppearing();
 
 			SetNavigationBarColorBlack();
+			// Takes up again the like-image subscription that OnDisappearing released; dropping it
+			// first keeps the first appearing, after ShowDetailsPage's, from holding it twice.
+			_cardViewDetails?.SubscribeLikeVideoImages(false);
+			_cardViewDetails?.SubscribeLikeVideoImages(true);
 		}
 
         /// <summary>
@@ -471,8 +475,7 @@ namespace CylaRen.Views
 			if (assetInfo != null)
 			{
 				// The card is kept in a field so OnDisappearing can undo the subscription made
-				// just below. The subscribe(true) here and the subscribe(false) there are meant to
-				// stay paired.
+				// just below, and OnAppearing can take it up again.
 				CardViewDetails cardViewDetails = _cardViewDetails = new CardViewDetails(assetInfo, false);
 				if (cardViewDetails != null)
 				{	// Am working with the global cardViewDetail, CAUTAION!!!

@@ -2123,7 +2123,15 @@ namespace CylaRen.Views
                     List<AssetInfo> aiListToBuild = filteredList;
                     _coachTrainerImagePlaylist.Tag2 = filteredList;
                     _stackContentCoachTrainer.Children.Clear();
-                    await BuildSequencedChips(aiListToBuild, _stackContentCoachTrainer);
+                    if (filteredList.Count > 0 && (filteredList[0].Sequence < 1 || filteredList[0].Sequence > 99))
+                    {
+                        // An unsequenced list shows its first chips, as the section's first build does.
+                        BuildChips(filteredList.Take(_maxInitialChips).ToList(), _stackContentCoachTrainer);
+                    }
+                    else
+                    {
+                        await BuildSequencedChips(aiListToBuild, _stackContentCoachTrainer);
+                    }
                     if (filteredList.Count > _maxInitialChips)
                     {
                         BuildMOREPlaylistChip(filteredList[0].CategoryName, _stackContentCoachTrainer, aiListToBuild,
@@ -2439,19 +2447,19 @@ namespace CylaRen.Views
         {
             switch(pageName)
             {
-                // The tab indexes assume the main page's children are ordered Home, Me, Trainers,
+                // The tab indexes follow the main page's children: Me, Trainers, Home, REV,
                 // Settings. An unknown page name falls back to the Home tab.
                 case "HomePage":
-                    HoldMe.At.AppMainPage.SelectedItem = HoldMe.At.AppMainPage.Children[0];
-                    break;
-                case "MePage":
-                    HoldMe.At.AppMainPage.SelectedItem = HoldMe.At.AppMainPage.Children[1];
-                    break;
-                case "TrainersPage":
                     HoldMe.At.AppMainPage.SelectedItem = HoldMe.At.AppMainPage.Children[2];
                     break;
+                case "MePage":
+                    HoldMe.At.AppMainPage.SelectedItem = HoldMe.At.AppMainPage.Children[0];
+                    break;
+                case "TrainersPage":
+                    HoldMe.At.AppMainPage.SelectedItem = HoldMe.At.AppMainPage.Children[1];
+                    break;
                 case "SettingsPage":
-                    HoldMe.At.AppMainPage.SelectedItem = HoldMe.At.AppMainPage.Children[3];
+                    HoldMe.At.AppMainPage.SelectedItem = HoldMe.At.AppMainPage.Children[4];
                     break;
                 case "DetailsPage":
                     await Navigation.PushAsync(new DetailsPage(null));
@@ -2462,7 +2470,7 @@ namespace CylaRen.Views
                 case "TrainerBioPage":
                     break;
                 default:
-                    HoldMe.At.AppMainPage.SelectedItem = HoldMe.At.AppMainPage.Children[0];
+                    HoldMe.At.AppMainPage.SelectedItem = HoldMe.At.AppMainPage.Children[2];
                     break;
             }
 
@@ -2703,12 +2711,18 @@ namespace CylaRen.Views
 
                 //2. build horizontal chips
                 List<AssetInfo> aiListToBuild = new List<AssetInfo>();
+                // The playlist icon is pointed at the new distinct list before chips are
+                // built, so the icon and the row always show the same set.
+                imagePlaylist.Tag2 = distinctList;
                 if (distinctList[0].Sequence > 0 && distinctList[0].Sequence < 100)
                 {
-                    // The playlist icon is pointed at the new distinct list before chips are
-                    // built, so the icon and the row always show the same set.
-                    imagePlaylist.Tag2 = distinctList;
                     await BuildSequencedChips(distinctList, stackContent);
+                }
+                else
+                {
+                    // An unsequenced list shows its first chips, as the section's first build does.
+                    aiListToBuild = distinctList.Count >= _maxInitialChips ? distinctList.GetRange(0, _maxInitialChips) : distinctList;
+                    BuildChips(aiListToBuild, stackContent);
                 }
 
 
@@ -2744,11 +2758,10 @@ namespace CylaRen.Views
             Color chipTextColor, Color chipBackgroundColor, string trainerID, string categoryID = "NA")
         {
             var filterTagInfoList = await DoGetFilterTagNamesByTrainer(trainerID, categoryID);
+            //1. clear the FilterTags 
+            sfChipGroup.Items.Clear();
             if (filterTagInfoList != null && filterTagInfoList.Count > 0)
             {
-                //1. clear the FilterTags 
-                sfChipGroup.Items.Clear();
-
                 //2. add the FilterTags
                 foreach (var filterTagInfo in filterTagInfoList)
                 {

@@ -625,8 +625,8 @@ namespace CylaRen.Views
                 }
                 else if (!this._isShowVirtualCoachBio)
                 {
-                    // May return null when the trainer has no assets; adding a null child to the
-                    // StackLayout is then left to Xamarin.Forms.
+                    // May return null when the trainer has no assets; the bio then has no chip
+                    // section.
                     CustomShadowFrame frameTrainerChips = await BuildTrainerChipSection(trainerInfo);
                     ScrollView scrollViewMain = new ScrollView()
                     {
@@ -643,7 +643,7 @@ namespace CylaRen.Views
                         scrollViewMain.HeightRequest = 250;
                     }
                     stackLayout.Children.Add(scrollViewMain);
-                    stackLayout.Children.Add(frameTrainerChips);
+                    if (frameTrainerChips != null) stackLayout.Children.Add(frameTrainerChips);
                 }
 
                 sfTrainer = new SfBorder()

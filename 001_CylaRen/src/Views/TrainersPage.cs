@@ -224,9 +224,9 @@ namespace CylaRen.Views
                     if (isUpdateDbAndUI)
                     {
                         // Without clearing first, each rebuild would append a second set of cards
-                        // and another Resources panel.
-                        virtualCoachStackContent.Children.Clear();
-                        trainerStackContent.Children.Clear();
+                        // and another Resources panel. The two heading labels from the XAML stay.
+                        while (virtualCoachStackContent.Children.Count > 2) virtualCoachStackContent.Children.RemoveAt(2);
+                        while (trainerStackContent.Children.Count > 2) trainerStackContent.Children.RemoveAt(2);
                         resourceStackContent.Children.Clear();
 
                         BuildVirtualCoachAndTrainerListView();

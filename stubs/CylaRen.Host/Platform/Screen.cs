@@ -334,6 +334,13 @@ namespace CylaRen.Host.Platform
                     }
 
                 case Image image:
+                    if (!image.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && image.Parent is View frame && frame.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                    {
+                        // A photo that is all of a tappable frame (a round trainer photo) shows its
+                        // name, so that 'tap' finds the frame by it.
+                        return new ScreenNode(image, image.Source is StreamImageSource stream && ResourceName(stream.Stream?.Target) is string file ? "img: " + file : IconName(image.Source));
+                    }
+
                     return new ScreenNode(image, image.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? "[" + IconName(image.Source) + "]" : null);
 
                 case WebView web:
@@ -597,6 +604,34 @@ namespace CylaRen.Host.Platform
                 default:
                     return "img";
             }
+        }
+
+        // The file name of an embedded image: ImageSource.FromResource keeps the resource name
+        // only in the closures behind its stream ("CylaRen.Images.anna.png" shows "anna.png").
+        private static string ResourceName(object closure, int depth = 0)
+        {
+            if (closure == null || depth > 3)
+            {
+                return null;
+            }
+
+            foreach (var field in closure.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                var value = field.GetValue(closure);
+                if (value is string name)
+                {
+                    var parts = name.Split('.');
+                    return parts.Length < 2 ? name : parts[parts.Length - 2] + "." + parts[parts.Length - 1];
+                }
+
+                string inner = value is Delegate call ? ResourceName(call.Target, depth + 1) : null;
+                if (inner != null)
+                {
+                    return inner;
+                }
+            }
+
+            return null;
         }
 
         private static string WebSource(WebViewSource source)
