@@ -78,10 +78,11 @@ namespace CylaRen.Tests
             return "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
         }
 
-        /// <summary>Runs a typed touch and fails on what the app threw meanwhile.</summary>
+        /// <summary>Runs a typed touch; fails when it found nothing to touch or the app threw.</summary>
         protected string Do(string line)
         {
             string screen = App.Do(line);
+            Assert.False(screen.StartsWith("? "), line + "\n" + screen);
             Assert.Empty(App.Errors);
             return screen;
         }

@@ -167,7 +167,9 @@ namespace CylaRen.Services
 
         /// <summary>
         /// A new account (isNewUser) or an update of the signed-in one, whose new e-mail address
-        /// becomes its user id. Null unless it succeeded; the profile HoldMe holds is the reply.
+        /// becomes its user id. An update is null unless it succeeded (EditAccountPage takes any
+        /// reply as success); a new account gets the reply whenever there is one, so that
+        /// SignUpPage shows the server's message. HoldMe holds the reply of a success.
         /// </summary>
         public async Task<UserInfoResponse> RegisterUserAsync(UserInfo user, bool isNewUser)
         {
@@ -178,12 +180,13 @@ namespace CylaRen.Services
             HttpResponseMessage resp = isNewUser
                 ? await SendAsync(HttpMethod.Post, "api/users", user)
                 : await SendAsync(HttpMethod.Put, UserPath(user.UserID), user);
-            UserInfoResponse uir = Succeeded(await ReadUserAsync(resp));
+            UserInfoResponse reply = await ReadUserAsync(resp);
+            UserInfoResponse uir = Succeeded(reply);
             if (uir != null)
             {
                 HoldMe.At.SetUserInfoResponse(uir);
             }
-            return uir;
+            return isNewUser ? reply : uir;
         }
 
         /// <summary>

@@ -231,7 +231,7 @@ namespace CylaRen.Views.Account
                 return false;
             }
 
-            if (!Util.IsValidEmailAddressSyntax(emailEntry.Text))
+            if (!Util.IsValidEmailAddressSyntax(emailEntry.Text.Trim()))
             {
                 await this.DisplayAlert(AppResources.AccountEdit, AppResources.ErrorInvalidEmailFormat, AppResources.MessageGotIt);
                 return false;

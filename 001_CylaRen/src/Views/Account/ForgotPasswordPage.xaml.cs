@@ -60,7 +60,7 @@ namespace CylaRen.Views.Account {
             if (string.IsNullOrWhiteSpace(email)) {
                 await DisplayAlert(AppResources.ForgotPW, AppResources.ErrorRequireEmail, AppResources.MessageGotIt);
                 return;
-            } else if (!Util.IsValidEmailAddressSyntax(email)) {
+            } else if (!Util.IsValidEmailAddressSyntax(email.Trim())) {
                 await DisplayAlert(AppResources.ForgotPW, AppResources.ErrorInvalidEmailFormat, AppResources.MessageGotIt);
                 return;
             }

@@ -144,7 +144,7 @@ namespace CylaRen.Views.Account
                 }
                 else
                 {
-                    await DisplayAlert(AppResources.ResetPassword,
+                    await DisplayAlert(AppResources.ValidateEmail,
                         AppResources.MessageValidateEmailFailed,
                         "OK");
                 }
