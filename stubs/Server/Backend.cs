@@ -136,13 +136,10 @@ namespace CylaRen.Server
         {
             lock (_lock)
             {
-                if (!_accounts.TryGetValue(Key(userId), out var account))
+                var denied = Owned(userId, bearer, out var account);
+                if (denied != null)
                 {
-                    return Results.NotFound();
-                }
-                if (!Owns(bearer, account))
-                {
-                    return Results.Unauthorized();
+                    return denied;
                 }
 
                 string newId = IsSet(b.Email) ? Key(b.Email) : account.UserID;
@@ -186,13 +183,10 @@ namespace CylaRen.Server
         {
             lock (_lock)
             {
-                if (!_accounts.TryGetValue(Key(userId), out var account))
+                var denied = Owned(userId, bearer, out var account);
+                if (denied != null)
                 {
-                    return Results.NotFound();
-                }
-                if (!Owns(bearer, account))
-                {
-                    return Results.Unauthorized();
+                    return denied;
                 }
                 if (!IsSet(b.Password))
                 {
@@ -277,13 +271,10 @@ namespace CylaRen.Server
         {
             lock (_lock)
             {
-                if (!_accounts.TryGetValue(Key(userId), out var account))
+                var denied = Owned(userId, bearer, out var account);
+                if (denied != null)
                 {
-                    return Results.NotFound();
-                }
-                if (!Owns(bearer, account))
-                {
-                    return Results.Unauthorized();
+                    return denied;
                 }
                 var p = account.Profile;
                 p.Gender = Pick(b.Gender, p.Gender);
@@ -304,13 +295,10 @@ namespace CylaRen.Server
         {
             lock (_lock)
             {
-                if (!_accounts.TryGetValue(Key(userId), out var account))
+                var denied = Owned(userId, bearer, out var account);
+                if (denied != null)
                 {
-                    return Results.NotFound();
-                }
-                if (!Owns(bearer, account))
-                {
-                    return Results.Unauthorized();
+                    return denied;
                 }
                 var p = account.Profile;
                 string name = b.ProductName?.Trim();
@@ -331,13 +319,10 @@ namespace CylaRen.Server
         {
             lock (_lock)
             {
-                if (!_accounts.TryGetValue(Key(userId), out var account))
+                var denied = Owned(userId, bearer, out var account);
+                if (denied != null)
                 {
-                    return Results.NotFound();
-                }
-                if (!Owns(bearer, account))
-                {
-                    return Results.Unauthorized();
+                    return denied;
                 }
                 var p = account.Profile;
                 var products = Products(p.ProductName);
@@ -605,9 +590,17 @@ namespace CylaRen.Server
             return token;
         }
 
-        bool Owns(string bearer, Account account)
+        /// <summary>
+        /// The account of userId, when bearer is one of its tokens; else the reply to give
+        /// (not found, or unauthorized).
+        /// </summary>
+        IResult Owned(string userId, string bearer, out Account account)
         {
-            return bearer != null && _tokens.TryGetValue(bearer, out var id) && id == account.UserID;
+            if (!_accounts.TryGetValue(Key(userId), out account))
+            {
+                return Results.NotFound();
+            }
+            return bearer != null && _tokens.TryGetValue(bearer, out var id) && id == account.UserID ? null : Results.Unauthorized();
         }
 
         void RevokeTokens(string userId)

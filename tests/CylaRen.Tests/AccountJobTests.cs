@@ -24,6 +24,9 @@ namespace CylaRen.Tests
         {
             string taken = NewAccount("Secret123");
             StartSignedOut();
+            Do("tap Next");
+            Assert.Equal(R.ErrorSignupRequiredFields, App.OpenDialog?.Message);
+            Do("answer Got It");
             FillSignUp(taken);
             Do("tap Next");
             Assert.Equal("An account with this e-mail address already exists.", App.OpenDialog?.Message);
