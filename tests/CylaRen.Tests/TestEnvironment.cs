@@ -3,6 +3,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
+using CylaRen.Host;
 using CylaRen.Host.Platform;
 using Xamarin.Forms;
 
@@ -15,15 +16,11 @@ namespace CylaRen.Tests
     /// </summary>
     static class TestEnvironment
     {
-        public static string DataFolder { get; private set; }
-
         [ModuleInitializer]
         internal static void Init()
         {
-            DataFolder = Path.Combine(Path.GetTempPath(), "cylaren-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(DataFolder);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
-            File.WriteAllBytes(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "QuareMexLocalDB.db3"), new byte[0]);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "cylaren-tests-" + Guid.NewGuid().ToString("N")));
+            AndroidHead.PrepareDatabase();
         }
 
         /// <summary>
