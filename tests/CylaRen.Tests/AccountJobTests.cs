@@ -49,6 +49,18 @@ namespace CylaRen.Tests
         }
 
         [Fact]
+        public void AfterGoingBackInTheSignUpHomeIsTheOnlyPage()
+        {
+            StartSignedOut();
+            SignUpToValidation();
+            Do("back");
+            Do("tap REV");
+            Do("answer OK");
+            Do("tap Accept");
+            Assert.IsType<MainPage>(Assert.Single(App.App.MainPage.Navigation.NavigationStack));
+        }
+
+        [Fact]
         public void SignInNeedsAnEmailAndShowsTheServersMessageForAWrongPassword()
         {
             string email = NewAccount("Secret123");
@@ -254,9 +266,9 @@ namespace CylaRen.Tests
 
             Start();
             Assert.True(App.WaitFor("全身唤醒"), App.Screen());
-            Do("tab Settings");
-            Do("tap Terms of Service");
-            Assert.Contains("web: https://www.partner.example/xieyi.html", Do("tap View"));
+            Do("tab 设置");
+            Do("tap 服务条款");
+            Assert.Contains("web: https://www.partner.example/xieyi.html", Do("tap 查看"));
         }
 
         [Fact]

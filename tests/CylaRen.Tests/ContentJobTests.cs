@@ -230,6 +230,17 @@ namespace CylaRen.Tests
         }
 
         [Fact]
+        public void APushNotificationOpensItsClassAndAnUnknownOneNothing()
+        {
+            Home();
+            Do("notify ToVideoID=ZZ99");
+            Assert.IsType<HomePage>(App.CurrentPage);
+
+            Assert.Contains("Lower Body Tone", Do("notify ToVideoID=HU05"));
+            Assert.IsType<DetailsPage>(App.CurrentPage);
+        }
+
+        [Fact]
         public void AfterASyncWithANewVersionHomeShowsTheNewClass()
         {
             Home();

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Text.Json.Nodes;
 using CylaRen.Helpers;
+using CylaRen.Localize;
 using Plugin.Multilingual;
 using Xunit;
 
@@ -60,7 +61,7 @@ namespace CylaRen.Tests
                 WatchHalfOf("下肢塑形");
 
                 DateTime today = UsCentralToday();
-                Assert.Contains(" " + today.Month + "-" + today.Day + "=16.", Do("tab Me"));
+                Assert.Contains(" " + today.Month + "-" + today.Day + "=16.", Do("tab 我"));
             }
             finally
             {
@@ -93,7 +94,7 @@ namespace CylaRen.Tests
         private void WatchHalfOf(string title)
         {
             Do("tap " + title);
-            Do("tap Start");
+            Do("tap " + AppResources.Start); // the app's own text, in the app's language
             Do("video +1000");
             Do("back");
             Do("back");

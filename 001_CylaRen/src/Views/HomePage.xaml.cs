@@ -2530,8 +2530,26 @@ namespace CylaRen.Views
             return true;
         }
 
-        private void GoToVideo(string pushNotificationType, string videoID)
+        private async Task<bool> GoToVideo(string pushNotificationType, string videoID)
         {
+            if (Util.NotEmptyNotNA(videoID))
+            {
+                List<AssetInfo> aiList = await HoldMe.At.GetAllAssetsAsync();
+                var assetInfo = aiList?.Find(ai => ai.VideoID == videoID.Trim());
+                if (assetInfo != null)
+                {
+                    await NavigateToPlaylistOrDetailsPage(new List<AssetInfo> { assetInfo });
+                    if (Util.IsSameStringCaseSensitive(pushNotificationType, _pushTypeInApp))
+                    {
+                        AnalyticsAppTrackingAsync("OnPushInApp_Video", "PushNotification", "InAppPush", "InAppPushVideo", "Video", "Video", videoID, assetInfo.Title);
+                    }
+                    else if (Util.IsSameStringCaseSensitive(pushNotificationType, _pushTypeNormal))
+                    {
+                        AnalyticsAppTrackingAsync("OnPushNormal_Video", "PushNotification", "NormalPush", "NormalPushVideo", "Video", "Video", videoID, assetInfo.Title);
+                    }
+                }
+            }
+            return true;
         }
         #endregion OneSignal Push Notification
 

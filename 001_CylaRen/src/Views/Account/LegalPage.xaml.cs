@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 using CylaRen.Helpers;
@@ -20,7 +21,7 @@ namespace CylaRen.Views.Account
 
 			this.BackButtonStyle = backButtonStyle;
 
-			// Registers this page so ToNextPage can remove it from the stack after acceptance.
+			// Registers this page on HoldMe; ToNextPage clears the reference after acceptance.
 			HoldMe.At.LegalPage = this;
 
 			Init();
@@ -124,30 +125,12 @@ namespace CylaRen.Views.Account
 
 			await Navigation.PushAsync(new MainPage());
 
-			// Each earlier sign-up page is removed only if it registered itself; a null entry
-			// means that page was skipped or already cleared.
-			if (HoldMe.At.ValidateEmailPage != null)
+			// 從Navigation Stack移除本頁面 and every page under the home screen, whichever way the
+			// user went back and forth through them.
+			foreach (Page page in Navigation.NavigationStack.Take(Navigation.NavigationStack.Count - 1).ToList())
 			{
-				Navigation.RemovePage(HoldMe.At.ValidateEmailPage);
+				Navigation.RemovePage(page);
 			}
-
-			if (HoldMe.At.RegisterProductPage != null)
-			{
-				Navigation.RemovePage(HoldMe.At.RegisterProductPage);
-			}
-
-			if (HoldMe.At.AboutMePage != null)
-			{
-				Navigation.RemovePage(HoldMe.At.AboutMePage);
-			}
-
-			if (HoldMe.At.SignUpPage != null)
-			{
-				Navigation.RemovePage(HoldMe.At.SignUpPage);
-			}
-
-			// 從Navigation Stack移除本頁面
-			Navigation.RemovePage(this);
 
 			// 用完就丟掉!
 			HoldMe.At.ValidateEmailPage = null;

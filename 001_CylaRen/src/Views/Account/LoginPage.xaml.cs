@@ -66,7 +66,15 @@ namespace CylaRen.Views.Account
         async void OnSignUpButtonClicked(object sender, EventArgs e)
         {
             HoldMe.At.LoginPage = this;
-            await Navigation.PushAsync(new SignUpPage());
+            // Opened from SignUpPage's sign-in link: go back to it rather than stacking another one.
+            if (HoldMe.At.SignUpPage != null && Navigation.NavigationStack.Contains(HoldMe.At.SignUpPage))
+            {
+                await Navigation.PopAsync();
+            }
+            else
+            {
+                await Navigation.PushAsync(new SignUpPage());
+            }
         }
 
         async void OnForgotPasswordButtonClicked(object sender, EventArgs e)
@@ -167,15 +175,13 @@ namespace CylaRen.Views.Account
 
                         await Navigation.PushAsync(new MainPage());
 
-                        // If callback from SignUp, remove it.
-                        Page prevPage = Navigation.NavigationStack.FirstOrDefault();
-                        if (prevPage != null && prevPage == HoldMe.At.SignUpPage)
+                        // Every page under the home screen goes: the sign-up and sign-in pages the
+                        // user came through, this one included.
+                        foreach (Page prevPage in Navigation.NavigationStack.Take(Navigation.NavigationStack.Count - 1).ToList())
                         {
                             Navigation.RemovePage(prevPage);
-                            HoldMe.At.SignUpPage = null;
                         }
-
-                        Navigation.RemovePage(this);
+                        HoldMe.At.SignUpPage = null;
                     }
                     else if (userInfo.ServerResponse != null && !userInfo.ServerResponse.IsSucceeded)
                     {

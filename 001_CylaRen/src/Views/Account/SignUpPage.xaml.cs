@@ -20,8 +20,7 @@ namespace CylaRen.Views.Account
         {
             InitializeComponent();
 
-            // LoginPage and LegalPage remove this page from the stack by this reference once the
-            // user is in.
+            // LoginPage's Register goes back to this page by this reference when it lies beneath.
             HoldMe.At.SignUpPage = this;
 
             InitMe();
