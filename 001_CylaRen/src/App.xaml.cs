@@ -375,6 +375,12 @@ namespace CylaRen
                 WebClient client = new WebClient();
                 client.DownloadDataCompleted += (s, e) =>
                 {
+                    client.Dispose();
+                    // A failed or cancelled download has no result to write.
+                    if (e.Error != null || e.Cancelled)
+                    {
+                        return;
+                    }
                     // The folder is created only once data has arrived, just before writing.
                     Directory.CreateDirectory(folderPath);
                     File.WriteAllBytes(filePath, e.Result);

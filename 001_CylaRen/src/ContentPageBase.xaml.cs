@@ -112,7 +112,7 @@ namespace CylaRen
         {
             if (AppNavigationPage != null)
             {
-                AppNavigationPage.BarTextColor = Color.White;
+                AppNavigationPage.BarBackgroundColor = Color.White;
             }
         }
 
@@ -120,7 +120,7 @@ namespace CylaRen
         {
             if (AppNavigationPage != null)
             {
-                AppNavigationPage.BarTextColor = Color.Black;
+                AppNavigationPage.BarBackgroundColor = Color.Black;
             }
         }
 

@@ -539,8 +539,8 @@ namespace CylaRen.Server
 
         static DateTime UsCentralToday()
         {
-            // The app's US-Central date: UTC less five hours, all year.
-            return DateTime.UtcNow.AddHours(-5).Date;
+            // The app's US-Central date, standard or daylight time as the date requires.
+            return TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "America/Chicago").Date;
         }
 
         static List<string> Products(string productName)

@@ -284,7 +284,7 @@ namespace CylaRen.Tests
             Do("answer Got It");
             Do("network on");
 
-            Do("tap Submit");
+            Assert.DoesNotContain("busy", Do("tap Submit")); // the loading mask is gone under the alert
             Assert.Equal(R.ConfirmEmailDone, App.OpenDialog?.Message);
             Do("answer Got It");
             Assert.IsType<TrainersPage>(App.CurrentPage);

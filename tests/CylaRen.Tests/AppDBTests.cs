@@ -86,5 +86,25 @@ namespace CylaRen.Tests
                 }
             });
         }
+
+        [Fact]
+        public void SpanishAssetsAreKeptAndReadBack()
+        {
+            TestEnvironment.OnMainLoop(async () =>
+            {
+                LocalPref.LanguageCode = LocalPref.LANGUAGE_CODE_es_ES;
+                try
+                {
+                    var db = AppDB.Instance;
+                    Assert.Equal(4, await db.RepopulateTableAssetInfo_esES_Async(Assets().Select(a => new AssetInfo_esES { RowID = a.RowID, CategoryID = a.CategoryID, VideoID = a.VideoID, Title = a.Title + " ES", Sequence = a.Sequence, IsActive = a.IsActive }).ToList()));
+
+                    Assert.Equal(new[] { "Core One ES", "Core Two ES" }, (await db.GetAssetsByCategoryAsync("HomeUser")).Select(a => a.Title));
+                }
+                finally
+                {
+                    LocalPref.LanguageCode = LocalPref.LANGUAGE_CODE_en_US;
+                }
+            });
+        }
     }
 }

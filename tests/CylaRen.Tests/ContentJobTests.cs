@@ -1,5 +1,6 @@
 using System;
 using System.Text.Json.Nodes;
+using CylaRen.Helpers;
 using CylaRen.Views;
 using Xunit;
 
@@ -82,11 +83,42 @@ namespace CylaRen.Tests
         }
 
         [Fact]
+        public void AClassOfAProductOtherThanPlateOrRevOpensItsDetails()
+        {
+            WithAssets(() =>
+            {
+                Home();
+
+                Assert.Contains("Bar Squats", Do("notify ToVideoID=BX01"));
+                Assert.IsType<DetailsPage>(App.CurrentPage);
+            }, new JsonObject { ["VideoID"] = "BX01", ["CategoryID"] = "TVPs", ["ProductID"] = "Bar", ["TrainerID"] = "dev", ["Title"] = "Bar Squats" });
+        }
+
+        [Fact]
+        public void UnsequencedClassesShowWhenFilteredAndASequencedOneInRecommended()
+        {
+            WithAssets(() =>
+            {
+                Assert.Contains("REV Warm-Up Ride", Home());
+                Assert.Contains("[tap] REV Long Climb", Do("tap Pilates"));
+
+                Do("tab REV");
+                Assert.Contains("[tap] REV Hill Sprint", Do("tap Endurance"));
+                Assert.Contains("[tap] REV Hill Sprint", Do("pick Trainer \"Chloe Martin\""));
+            },
+            new JsonObject { ["VideoID"] = "RV01", ["CategoryID"] = "Recommended", ["Sequence"] = 1 },
+            new JsonObject { ["VideoID"] = "RV03", ["CategoryID"] = "HomeUser", ["FilterTagID"] = "113" },
+            new JsonObject { ["VideoID"] = "RV90", ["CategoryID"] = "REV_HomeUser", ["FilterTagID"] = "REV110", ["TrainerID"] = "chloe", ["Title"] = "REV Hill Sprint" });
+        }
+
+        [Fact]
         public void PlayingAClassPastTheMinimumShowsInTheWeek()
         {
             Home();
             Do("tap Lower Body Tone");
-            Assert.Contains("video: Playing", Do("tap Start"));
+            string screen = Do("tap Start");
+            Assert.Contains("video: Playing", screen);
+            Assert.DoesNotContain("orientation:", screen); // a phone stays in portrait
             Assert.IsType<PlayFormVideoLibPage>(App.CurrentPage);
 
             LeavePlayerAt(1000);
@@ -94,6 +126,18 @@ namespace CylaRen.Tests
 
             Assert.True(App.WaitFor("1 classes"), App.Screen());
             Assert.Contains("17 minutes", App.Screen());
+        }
+
+        [Fact]
+        public void AClassPlaysWhenTheAccountCouldNotBeLoaded()
+        {
+            Home();
+            LocalPref.SetUserID("gone@example.com"); // an account the server does not know
+            Start();
+            Assert.True(App.WaitFor("Vibration Science"), App.Screen());
+            Do("tap Lower Body Tone");
+
+            Assert.Contains("video: Playing", Do("tap Start"));
         }
 
         [Fact]
@@ -244,18 +288,33 @@ namespace CylaRen.Tests
         public void AfterASyncWithANewVersionHomeShowsTheNewClass()
         {
             Home();
+            WithAssets(() =>
+            {
+                Start();
+
+                Assert.True(App.WaitFor("Sunrise Stretch"), App.Screen());
+            }, new JsonObject { ["VideoID"] = "HU90", ["CategoryID"] = "HomeUser", ["TrainerID"] = "emma", ["Title"] = "Sunrise Stretch", ["FilterTagID"] = "112", ["Sequence"] = 4 });
+        }
+
+        // Runs the walk on a catalogue with these asset rows too (a new version, synced at the start).
+        private void WithAssets(Action walk, params JsonObject[] assets)
+        {
             string version = Server.Catalog.Version;
             try
             {
                 Server.Catalog.Version = Guid.NewGuid().ToString("N");
-                Server.Catalog.AddAsset(new JsonObject { ["VideoID"] = "HU90", ["CategoryID"] = "HomeUser", ["TrainerID"] = "emma", ["Title"] = "Sunrise Stretch", ["FilterTagID"] = "112", ["Sequence"] = 4 });
-                Start();
-
-                Assert.True(App.WaitFor("Sunrise Stretch"), App.Screen());
+                foreach (var asset in assets)
+                {
+                    Server.Catalog.AddAsset(asset);
+                }
+                walk();
             }
             finally
             {
-                Server.Catalog.RemoveAsset("HU90", "HomeUser");
+                foreach (var asset in assets)
+                {
+                    Server.Catalog.RemoveAsset((string)asset["VideoID"], (string)asset["CategoryID"]);
+                }
                 Server.Catalog.Version = version;
             }
         }

@@ -102,7 +102,7 @@ namespace CylaRen.Tests
 
         private static DateTime UsCentralToday()
         {
-            return DateTime.UtcNow.AddHours(-5);
+            return TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "America/Chicago");
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using CylaRen.Helpers;
 using Xunit;
 
@@ -37,6 +39,15 @@ namespace CylaRen.Tests
             Assert.False("  ".NotEmptyNotNA());
             Assert.Equal("", "na".NAToEmpty());
             Assert.True("REV".IsSameStringIgnoreCase("rev"));
+        }
+
+        [Fact]
+        public void TheUsCentralTimeFollowsTheZonesOwnOffset()
+        {
+            DateTime central = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(DateTime.UtcNow, "America/Chicago");
+
+            DateTime read = DateTime.Parse(Util.TodayDateTimeUSCentralFromUtc, CultureInfo.InvariantCulture);
+            Assert.True(Math.Abs((read - central).TotalMinutes) < 1, read + " vs " + central);
         }
 
         [Fact]

@@ -71,11 +71,11 @@ namespace CylaRen.DB
                     dbConFilterTagInfo.CreateTableAsync<FilterTagInfo>().Wait();
                     dbConAppInfo.CreateTableAsync<AppInfo>().Wait();
 
-                    // The zh_CN table gets a handle here, but dbCon_esES and dbCon_frFR are never
-                    // assigned, so they stay null. Every code path that checks them for null then
-                    // does nothing and returns null or 0.
-                    dbCon_zhCN = con;
+                    // The zh_CN, es_ES and fr_FR tables get their handles here too.
+                    dbCon_zhCN = dbCon_esES = dbCon_frFR = con;
                     dbCon_zhCN.CreateTableAsync<AssetInfo_zhCN>().Wait();
+                    dbCon_esES.CreateTableAsync<AssetInfo_esES>().Wait();
+                    dbCon_frFR.CreateTableAsync<AssetInfo_frFR>().Wait();
                 }
                 catch (ObjectDisposedException e)
                 {

@@ -28,9 +28,9 @@ namespace CylaRen.DB
     {
         public async Task<AssetInfo> GetItemAsync(string id)
         {
-            // Reads only the cache. This throws if the cache is null, which is the case before a
-            // successful load.
-            return await Task.FromResult(_assetInfoCollection.FirstOrDefault(s => s.UID == id));
+            // Reads only the cache. Before a successful load the cache is null, and no item is
+            // returned.
+            return await Task.FromResult(_assetInfoCollection?.FirstOrDefault(s => s.UID == id));
         }
 
         /// <summary>

@@ -219,7 +219,8 @@ namespace CylaRen.Helpers
                         {
                             if (Util.NotEmptyNotNA(pn))
                             {
-                                theList.Add(pn);
+                                // The stored list is joined with ", ", so each name is trimmed.
+                                theList.Add(pn.Trim());
                             }
                         }
                     }
@@ -712,16 +713,16 @@ namespace CylaRen.Helpers
             {
                 try
                 {
-                    HttpClient client = new HttpClient();
+                    using HttpClient client = new HttpClient();
                     var response = await client.GetAsync("https://api64.ipify.org");
                     // GetAsync does not return null; it throws on failure, so the catch is reached
-                    // and the second address is not tried. A non-success status is still read as
+                    // and the second address is not tried. A non-success status is not read as
                     // the address.
                     if (response == null)
                     {
                         response = await client.GetAsync("https://api.ipify.org");
                     }
-                    if (response != null)
+                    if (response != null && response.IsSuccessStatusCode)
                     {
                         var ip = await response.Content.ReadAsStringAsync();
                         // Setting DeviceIPAddress here is what lets TrackingInfo and later calls

@@ -285,9 +285,10 @@ namespace CylaRen.Helpers
             get
             {
                 DateTime timeUTC = DateTime.UtcNow;
-                // Fixed 5 hour offset from UTC with no daylight saving adjustment, formatted in
-                // the invariant culture (month/day/year), as the weekly snapshot's day key reads it.
-                timeUTC = timeUTC.AddHours(-5);
+                // US Central time, standard (UTC-6) or daylight (UTC-5) as the date requires,
+                // formatted in the invariant culture (month/day/year), as the weekly snapshot's day
+                // key reads it.
+                timeUTC = TimeZoneInfo.ConvertTimeFromUtc(timeUTC, TimeZoneInfo.FindSystemTimeZoneById("America/Chicago"));
                 return timeUTC.ToString(CultureInfo.InvariantCulture);
             }
         }
@@ -844,9 +845,9 @@ namespace CylaRen.Helpers
         public static void WriteToFile(string sFile, string sMsg)
         {
             // Unlike WriteFile, there are no retries and no catches, so I/O errors reach the
-            // caller.
-            FileStream fs = new FileStream(sFile, FileMode.Create, FileAccess.Write);
-            StreamWriter sw = new StreamWriter(fs);
+            // caller; the file is closed either way.
+            using FileStream fs = new FileStream(sFile, FileMode.Create, FileAccess.Write);
+            using StreamWriter sw = new StreamWriter(fs);
             sw.WriteLine(sMsg);
             sw.Flush();
             sw.Close();
@@ -855,8 +856,8 @@ namespace CylaRen.Helpers
 
         public static void WriteAFile(string sFile, string[] saData)
         {
-            FileStream aFile = new FileStream(sFile, FileMode.Create, FileAccess.ReadWrite);
-            StreamWriter sw = new StreamWriter(aFile);
+            using FileStream aFile = new FileStream(sFile, FileMode.Create, FileAccess.ReadWrite);
+            using StreamWriter sw = new StreamWriter(aFile);
 
             if (saData != null && saData.Length > 0)
             {

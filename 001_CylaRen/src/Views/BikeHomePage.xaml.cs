@@ -411,13 +411,13 @@ namespace CylaRen.Views
                 if (list != null && list != null)
                 {
                     bool isTappedOn3DotsMoreChip = false;
-                    // Playlist tiles are ordered by PlaylistSequence. The tile titled "MORE..."
-                    // (compared ignoring case) is reordered by RowID instead, and is tracked under
-                    // a separate analytics event.
+                    // Playlist tiles are ordered by PlaylistSequence. The "more" tile, titled as
+                    // BuildMOREPlaylistChip titles it, is reordered by RowID instead, and is
+                    // tracked under a separate analytics event.
                     List<AssetInfo> sortedPlayList = list.OrderBy(sequence => sequence.PlaylistSequence).ToList();
 
                     var assetInfo = cf.Tag as AssetInfo;
-                    if (assetInfo != null && Util.IsSameStringIgnoreCase(assetInfo.Title, "MORE..."))
+                    if (assetInfo != null && Util.IsSameStringIgnoreCase(assetInfo.Title, $"{AppResources.TitleMore}..."))
                     {
                         isTappedOn3DotsMoreChip = true;
                         sortedPlayList = list.OrderBy(sequence => sequence.RowID).ToList();
@@ -1426,7 +1426,15 @@ namespace CylaRen.Views
                     _homeUserImagePlaylist.Tag2 = filteredList;
 
                     _stackContentHomeUser.Children.Clear();
-                    await BuildSequencedChips(aiListToBuild, _stackContentHomeUser);
+                    if ((filteredList[0].Sequence < 1) || (filteredList[0].Sequence > 99))
+                    {
+                        // An unsequenced list gets plain tiles, as the section's first build does.
+                        BuildChips(filteredList.Take(_maxInitialChips).ToList(), _stackContentHomeUser);
+                    }
+                    else
+                    {
+                        await BuildSequencedChips(aiListToBuild, _stackContentHomeUser);
+                    }
 
                     if (filteredList.Count > _maxInitialChips)
                     {
@@ -1494,7 +1502,15 @@ namespace CylaRen.Views
                     _coachTrainerImagePlaylist.Tag2 = filteredList;
 
                     _stackContentCoachTrainer.Children.Clear();
-                    await BuildSequencedChips(aiListToBuild, _stackContentCoachTrainer);
+                    if ((filteredList.Count > 0) && ((filteredList[0].Sequence < 1) || (filteredList[0].Sequence > 99)))
+                    {
+                        // An unsequenced list gets plain tiles, as the section's first build does.
+                        BuildChips(filteredList.Take(_maxInitialChips).ToList(), _stackContentCoachTrainer);
+                    }
+                    else
+                    {
+                        await BuildSequencedChips(aiListToBuild, _stackContentCoachTrainer);
+                    }
 
                     if (filteredList.Count > _maxInitialChips)
                     {
@@ -1731,18 +1747,24 @@ namespace CylaRen.Views
 
                 var aiListToBuild = new List<AssetInfo>();
 
-                // Only sequenced lists are rebuilt here, and only then is the icon's Tag2
-                // replaced. A non-sequenced list leaves the strip cleared apart from any "more"
-                // tile.
+                // The icon's Tag2 is replaced first, so the icon and the strip show the same set. A
+                // non-sequenced list gets plain tiles, capped as in the section's first build.
+                imagePlaylist.Tag2 = distinctList;
                 if ((distinctList[0].Sequence > 0) && (distinctList[0].Sequence < 100))
                 {
-                    imagePlaylist.Tag2 = distinctList;
                     await BuildSequencedChips(distinctList, stackContent);
+                }
+                else
+                {
+                    aiListToBuild = distinctList.Count >= _maxInitialChips ? distinctList.GetRange(0, _maxInitialChips) : distinctList;
+                    BuildChips(aiListToBuild, stackContent);
                 }
 
                 if (distinctList.Count > _maxInitialChips)
                 {
-                    BuildMOREPlaylistChip(AppResources.MeClasses, stackContent, aiListToBuild, distinctList, null, dotColor);
+                    // The "more" playlist keeps the section's own title, as in its first build.
+                    var sectionTitle = Util.IsSameStringIgnoreCase(sectionName, "CoachTrainer") ? AppResources.AmCoachTrainer : AppResources.MeClasses;
+                    BuildMOREPlaylistChip(sectionTitle, stackContent, aiListToBuild, distinctList, null, dotColor);
                 }
 
                 if (Util.IsSameStringIgnoreCase(sectionName, "REV_HomeUser"))

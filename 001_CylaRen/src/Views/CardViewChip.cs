@@ -255,7 +255,7 @@ namespace CylaRen.Views
             // A null, empty or "NA" image name falls back to the getting-started image.
             if (imageName.EmptyOrNA())
             {
-                imageName = "pp_home_gettingstarted_x.png";
+                imageName = "pp_home_gettingstarted_x";
             }
 
             // The resource name is built as "CylaRen.Images." + name + ".png", so imageName must

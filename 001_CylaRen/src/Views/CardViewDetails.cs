@@ -317,9 +317,9 @@ namespace CylaRen.Views
                     new ColumnDefinition { Width = new GridLength(6.2, GridUnitType.Star) },
                 };
 
-                // Rows are defined only for the Plate and REV products. Any other ProductID leaves
-                // rows null and adds no fields, so the panel is empty.
-                RowDefinitionCollection rows = null;
+                // Rows are defined only for the Plate and REV products. Any other ProductID gets
+                // no rows and no fields, so the panel is empty.
+                RowDefinitionCollection rows = new RowDefinitionCollection();
 
                 if (Util.IsSameStringIgnoreCase(assetInfo.ProductID, "Plate"))
                 {
@@ -366,7 +366,6 @@ namespace CylaRen.Views
                     grid3.Children.Add(label_Equipment, 0, 3);
                     grid3.Children.Add(label_Equipment2, 1, 3);
                     grid3.Children.Add(label_Settings, 0, 4);
-                    grid3.Children.Add(label_Settings2, 1, 4);
                     grid3.Children.Add(label_Settings2, 1, 4);
                     grid3.Children.Add(label_Description, 0, 5);
                     grid3.Children.Add(label_Description2, 0, 2, 6, 7);

@@ -408,8 +408,8 @@ namespace CylaRen.Views
 													ai.CategoryID, // elementCategoryId
 													"Details",	//elementBeforeScreenName 
 													"DetailsStartButton", //elementTriggeredBeforeEvent
-													"REV_PlayVideo", //elementAfterScreenName
-													"REV_PlayVideo",  // elementTriggeredAfterEvent
+													"PlayVideo", //elementAfterScreenName
+													"PlayVideo",  // elementTriggeredAfterEvent
 													ai.VideoID,  // elementVideoId
 													GetCategoryNameEnglish(ai.CategoryNameID)); // categoryName
 					}

@@ -549,7 +549,7 @@ namespace CylaRen.Views
                         if (cardViewFrame.Tag is AssetInfo assetInfo)
                         {
                             //case-insensitive string comparison
-                            if (Util.IsSameStringIgnoreCase(assetInfo.Title, "MORE..."))
+                            if (Util.IsSameStringIgnoreCase(assetInfo.Title, AppResources.TitleMore + "..."))
                             {
                                 isTappedOn3DotsMoreChip = true;
 
@@ -1026,7 +1026,7 @@ namespace CylaRen.Views
                 };
 
                 //Section-Content-Chips
-                if (aiList[0].Sequence > 0 && aiList[0].Sequence < 100)
+                if (foundSequenceFrom1to99)
                 {
                     await BuildSequencedChips(aiList, _stackContentRecommended);
                 }
@@ -1130,13 +1130,11 @@ namespace CylaRen.Views
                                     Title = categoryNameIDInfo.CategoryName,
                                     PlaylistDescription = categoryNameIDInfo.PlaylistDescription,
                                 };            
+                                // An inactive or missing category builds no chip.
+                                aiListToBuild.Add(aiPlaylistChip);
+                                BuildChips(aiListToBuild, _stackContentRecommended,
+                                    listCatNameID, playlistHeaderInfo);
                             }
-                            // aiPlaylistChip keeps the previous iteration's value when this
-                            // category is inactive or missing. On the first pass it is null, so a
-                            // null entry reaches BuildChips.
-                            aiListToBuild.Add(aiPlaylistChip);
-                            BuildChips(aiListToBuild, _stackContentRecommended,
-                                listCatNameID, playlistHeaderInfo);
 
                             //reset to assure 
                             playlistHeaderInfo = null;
@@ -1167,10 +1165,10 @@ namespace CylaRen.Views
                                 Title = categoryNameIDInfo.CategoryName,
                                 PlaylistDescription = categoryNameIDInfo.PlaylistDescription,
                             };
+                            aiListToBuild.Add(aiPlaylistChip);
+                            BuildChips(aiListToBuild, _stackContentRecommended,
+                                listCatNameID, playlistHeaderInfo);
                         }
-                        aiListToBuild.Add(aiPlaylistChip);
-                        BuildChips(aiListToBuild, _stackContentRecommended,
-                            listCatNameID, playlistHeaderInfo);
                     }
                 }
                 aiListToBuild.Clear(); //Reset for building Chips-With-PlaylistName (3-dots)
@@ -1200,10 +1198,10 @@ namespace CylaRen.Views
                                 Title = categoryNameIDInfo.CategoryName,
                                 PlaylistDescription = categoryNameIDInfo.PlaylistDescription,
                             };
+                            aiListToBuild.Add(aiPlaylistChip);
+                            BuildChips(aiListToBuild, _stackContentRecommended,
+                                listCatNameID, playlistHeaderInfo);
                         }
-                        aiListToBuild.Add(aiPlaylistChip);
-                        BuildChips(aiListToBuild, _stackContentRecommended,
-                            listCatNameID, playlistHeaderInfo);
                     }
                 }
                 //Section-Content-Chips
@@ -2056,10 +2054,15 @@ namespace CylaRen.Views
                     List<AssetInfo> aiListToBuild = filteredList;
                     _homeUserImagePlaylist.Tag2 = filteredList;
                     _stackContentHomeUser.Children.Clear();
-                    // Filtered results always go through the sequenced builder, which shows only
-                    // slots 1 to 10 plus Sequence values above 10 or exactly 99. Unsequenced
-                    // matches are not shown.
-                    await BuildSequencedChips(aiListToBuild, _stackContentHomeUser);
+                    if (filteredList[0].Sequence < 1 || filteredList[0].Sequence > 99)
+                    {
+                        // An unsequenced list shows its first chips, as the section's first build does.
+                        BuildChips(filteredList.Take(_maxInitialChips).ToList(), _stackContentHomeUser);
+                    }
+                    else
+                    {
+                        await BuildSequencedChips(aiListToBuild, _stackContentHomeUser);
+                    }
                     if (filteredList.Count > _maxInitialChips)
                     {
                         BuildMOREPlaylistChip(filteredList[0].CategoryName, _stackContentHomeUser, aiListToBuild,
@@ -2187,7 +2190,15 @@ namespace CylaRen.Views
                         List<AssetInfo> aiListToBuild = filteredList;
                         _tvpImagePlaylist.Tag2 = filteredList;
                         _stackContentTVP.Children.Clear();
-                        await BuildSequencedChips(aiListToBuild, _stackContentTVP);
+                        if (filteredList[0].Sequence < 1 || filteredList[0].Sequence > 99)
+                        {
+                            // An unsequenced list shows its first chips, as the section's first build does.
+                            BuildChips(filteredList.Take(_maxInitialChips).ToList(), _stackContentTVP);
+                        }
+                        else
+                        {
+                            await BuildSequencedChips(aiListToBuild, _stackContentTVP);
+                        }
                         if (filteredList.Count > _maxInitialChips)
                         {
                             BuildMOREPlaylistChip(filteredList[0].CategoryName, _stackContentTVP, aiListToBuild,
@@ -2746,7 +2757,10 @@ namespace CylaRen.Views
 
                 if (distinctList.Count > _maxInitialChips)
                 {
-                    BuildMOREPlaylistChip(AppResources.MeClasses, stackContent, aiListToBuild,
+                    // The MORE playlist keeps the section's own title, as in the section's first build.
+                    string sectionTitle = Util.IsSameStringIgnoreCase(sectionName, "TVPs") ? AppResources.AmTargetedVibrationProducts
+                        : Util.IsSameStringIgnoreCase(sectionName, "CoachTrainer") ? AppResources.AmCoachTrainer : AppResources.MeClasses;
+                    BuildMOREPlaylistChip(sectionTitle, stackContent, aiListToBuild,
                         distinctList, null, dotColor);
                 }
 

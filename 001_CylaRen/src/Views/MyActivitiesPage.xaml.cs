@@ -180,11 +180,10 @@ namespace CylaRen.Views
                         await Navigation.PushAsync(new PlaylistPage(filteredList, sectionPlaylistImage.Tag as PlaylistHeaderInfo, "Plate", 10));
                     }
 
-                    // Tag2 is always a non-empty aiListResult, so index 0 exists. This event is
-                    // logged under the "Me" screen names, not "MyActivities".
+                    // Tag2 is always a non-empty aiListResult, so index 0 exists.
                     AssetInfo aiFrist = filteredList[0];
                     string nameEnglish = GetCategoryNameEnglish(aiFrist.CategoryNameID);
-                    await AnalyticsAppTrackingAsync("OnMe_" + aiFrist.CategoryID + "_PlaylistIcon", aiFrist.CategoryID, "Me", "MePlaylistIcon",
+                    await AnalyticsAppTrackingAsync("OnMyActivities_" + aiFrist.CategoryID + "_PlaylistIcon", aiFrist.CategoryID, "MyActivities", "MyActivitiesPlaylistIcon",
                         "Playlist", "Playlist", aiFrist.FilterTagID, nameEnglish);
                 }
             }

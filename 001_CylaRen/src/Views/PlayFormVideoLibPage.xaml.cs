@@ -59,7 +59,7 @@ namespace CylaRen.Views
             // Let's disable the screen orientation to prevent of screen orientation rotation when view video.
             if (AppDevice.IsPhone)
             {
-                CrossDeviceOrientation.Current.LockOrientation(DeviceOrientations.PortraitFlipped);
+                CrossDeviceOrientation.Current.LockOrientation(DeviceOrientations.Portrait);
             }
 
             if (AppDevice.IsTablet)
@@ -187,7 +187,7 @@ namespace CylaRen.Views
                 {
                     _userVideoInfo = HoldMe.At.UserViewVideoInfo;
                     _userVideoInfo.UserEmail = LocalPref.GetUserID();
-                    _userVideoInfo.UserType = HoldMe.At.GetUserInfoResponse().UserType;
+                    _userVideoInfo.UserType = HoldMe.At.GetUserInfoResponse()?.UserType;
                     _userVideoInfo.CategoryID = assetInfo.CategoryID;
                     _userVideoInfo.VideoID = assetInfo.VideoID;
                     _userVideoInfo.VideoName = assetInfo.VideoName;

@@ -131,6 +131,9 @@ namespace CylaRen.Views
             await CrossMediaManager.Current.Stop();
             CrossMediaManager.Current.ClearQueueOnPlay = true;
             _videoView.PropertyChanged -= OnVideoPlayer_PropertyChanged;
+            // The handler no longer sees Playing, so a loading dialog still shown is hidden here.
+            if (_isShowedLoading)
+                UserDialogs.Instance.HideLoading();
         }
 
         private void DoTracking()
@@ -194,9 +197,9 @@ namespace CylaRen.Views
                         if (!isOk)
                         {
                             assetInfo.VideoUrl = assetInfo.YouTubeUrl;
-                            // This assumes YouTubeUrl is not null; the web page is opened only for
-                            // YouTube links, otherwise nothing plays.
-                            if (assetInfo.VideoUrl.Contains("youtu.be") || assetInfo.VideoUrl.Contains("youtube"))
+                            // The web page is opened only for YouTube links, otherwise nothing
+                            // plays.
+                            if (assetInfo.VideoUrl != null && (assetInfo.VideoUrl.Contains("youtu.be") || assetInfo.VideoUrl.Contains("youtube")))
                                 await Navigation.PushAsync(new WebViewPage(assetInfo));
                         }
                     }
@@ -212,7 +215,7 @@ namespace CylaRen.Views
                 {
                     _userVideoInfo = HoldMe.At.UserViewVideoInfo;
                     _userVideoInfo.UserEmail = LocalPref.GetUserID();
-                    _userVideoInfo.UserType = HoldMe.At.GetUserInfoResponse().UserType;
+                    _userVideoInfo.UserType = HoldMe.At.GetUserInfoResponse()?.UserType;
                     _userVideoInfo.CategoryID = assetInfo.CategoryID;
                     _userVideoInfo.VideoID = assetInfo.VideoID;
                     _userVideoInfo.VideoName = assetInfo.VideoName;

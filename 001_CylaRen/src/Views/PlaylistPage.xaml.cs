@@ -260,7 +260,7 @@ namespace CylaRen.Views
                 labelHeader.TextColor = Color.White;
                 // Trimmed before the "NA" check, so a padded "NA" still counts as empty.
                 labelHeader.Text = Util.NAToEmpty(playlistHeaderInfo.PlaylistDescription.Trim());
-                bool havePlaylistHeader = Util.NotEmptyNotNA(playlistHeaderInfo.PlaylistDescription);
+                bool havePlaylistHeader = Util.NotEmptyNotNA(playlistHeaderInfo.PlaylistDescription.Trim());
 
                 if (!havePlaylistHeader)
                 {

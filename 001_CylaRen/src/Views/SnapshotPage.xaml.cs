@@ -318,7 +318,8 @@ namespace CylaRen.Views
             }
             else
             {
-                MessagingCenter.Unsubscribe<DetailsPage, bool>(this, "_refreshSnapshotData_");
+                MessagingCenter.Unsubscribe<PlayVideoPage, bool>(this, "_refreshSnapshotData_");
+                MessagingCenter.Unsubscribe<PlayFormVideoLibPage, bool>(this, "_refreshSnapshotData_");
             }
         }
 
@@ -1455,12 +1456,10 @@ namespace CylaRen.Views
 
             if (data != null)
             {
-                // An empty dictionary leaves the previous series in place, so the chart keeps the
-                // earlier week's bars.
+                // An empty dictionary clears the previous series, so no earlier week's bars stay.
+                chartSnapshot.Series.Clear();
                 if (data.Count > 0)
                 {
-                    chartSnapshot.Series.Clear();
-
                     var series = chartSnapshot.Series;
 
                     var columnSeries = new ColumnSeries

@@ -326,10 +326,9 @@ namespace CylaRen.Views
                             // ordered by RowID to match the main playlist icon.
                             List<AssetInfo> sortedPlayList = list.OrderBy(sequence => sequence.PlaylistSequence).ToList();
                             AssetInfo ai = frame.Tag as AssetInfo;
-                            // The MORE chip is recognised only by its title text. With a localized
-                            // AppResources.TitleMore other than "MORE", this check misses and it
-                            // is tracked as a regular chip.
-                            if ((ai != null) && (Util.IsSameStringIgnoreCase(ai.Title, "MORE...")))
+                            // The MORE chip is recognised only by its title text, built from
+                            // AppResources.TitleMore as BuildMOREPlaylistChip builds it.
+                            if ((ai != null) && (Util.IsSameStringIgnoreCase(ai.Title, AppResources.TitleMore + "...")))
                             {
                                 isTappedOn3DotsMoreChip = true;
                                 sortedPlayList = list.OrderBy(sequence => sequence.RowID).ToList();

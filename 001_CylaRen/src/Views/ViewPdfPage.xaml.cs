@@ -104,6 +104,8 @@ namespace CylaRen.Views
                 using (IProgressDialog progress = UserDialogs.Instance.Loading("Wait...", null, null, true))
                 {
                     base.OnAppearing();
+                    // The previous appearing's stream is released before the document is loaded again.
+                    fileStream?.Dispose();
                     fileStream = typeof(App).GetTypeInfo().Assembly.GetManifestResourceStream("CylaRen.Assets." + _pdfDoc + ".pdf");
                     this.pdfViewerControl.LoadDocument(fileStream);
                 }

@@ -80,8 +80,7 @@ namespace CylaRen.Views.Account
         {
             if (await IsConnectInternet())
             {
-                // The loading mask covers the whole send, including the alert and navigation on
-                // success, and is hidden only after they finish.
+                // The loading mask covers the send; on success it is hidden before the alert.
                 UserDialogs.Instance.ShowLoading("", MaskType.Black);
 
                 await SendEmailTrainerVirtualCoachingAsync();
@@ -126,6 +125,7 @@ namespace CylaRen.Views.Account
                                           "ServerSendsEmail", "ServerSendsEmail",
                                           "SendEmailVirtualCoach", _trainerName);
 
+                UserDialogs.Instance.HideLoading();
                 UserDialogs.Instance.Toast(AppResources.MessageSucceeded);
                 await DisplayAlert(AppResources.ConfirmEmail, AppResources.ConfirmEmailDone, AppResources.MessageGotIt);
 

@@ -274,15 +274,15 @@ namespace CylaRen.Views.Account
 
         /// <summary>
         /// Runs as async void, so callers continue before the chips are rebuilt; the layout is
-        /// cleared first and repopulated only after the user lookup completes. If the user is null
-        /// or has no products, the panel stays empty.
+        /// cleared and repopulated once the user lookup completes, so overlapping refreshes do
+        /// not add the chips twice. If the user is null or has no products, the panel stays empty.
         /// </summary>
         private async void RefreshCurrentProductChips()
         {
             bool isHavingProducts = false;
-            _productChipsFlexLayout.Children.Clear();
 
             var user = await HoldMe.At.GetUserByUserIdAsync();
+            _productChipsFlexLayout.Children.Clear();
             if (user != null)
             {
                 List<string> productList = HoldMe.At.UserRegisteredProductsCollection;
