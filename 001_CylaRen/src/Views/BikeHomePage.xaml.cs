@@ -1369,6 +1369,22 @@ namespace CylaRen.Views
 
 
         /// <summary>
+        /// A filter's result gets sequenced tiles, or, when unsequenced, plain tiles capped as in the
+        /// section's first build.
+        /// </summary>
+        async Task BuildFilteredChips(List<AssetInfo> filteredList, StackLayout stackContent)
+        {
+            if ((filteredList.Count > 0) && ((filteredList[0].Sequence < 1) || (filteredList[0].Sequence > 99)))
+            {
+                BuildChips(filteredList.Take(_maxInitialChips).ToList(), stackContent);
+            }
+            else
+            {
+                await BuildSequencedChips(filteredList, stackContent);
+            }
+        }
+
+        /// <summary>
         /// Selecting a chip first clears the selection on every chip in the group, so only the
         /// tapped chip stays selected.
         /// </summary>
@@ -1426,15 +1442,7 @@ namespace CylaRen.Views
                     _homeUserImagePlaylist.Tag2 = filteredList;
 
                     _stackContentHomeUser.Children.Clear();
-                    if ((filteredList[0].Sequence < 1) || (filteredList[0].Sequence > 99))
-                    {
-                        // An unsequenced list gets plain tiles, as the section's first build does.
-                        BuildChips(filteredList.Take(_maxInitialChips).ToList(), _stackContentHomeUser);
-                    }
-                    else
-                    {
-                        await BuildSequencedChips(aiListToBuild, _stackContentHomeUser);
-                    }
+                    await BuildFilteredChips(aiListToBuild, _stackContentHomeUser);
 
                     if (filteredList.Count > _maxInitialChips)
                     {
@@ -1502,15 +1510,7 @@ namespace CylaRen.Views
                     _coachTrainerImagePlaylist.Tag2 = filteredList;
 
                     _stackContentCoachTrainer.Children.Clear();
-                    if ((filteredList.Count > 0) && ((filteredList[0].Sequence < 1) || (filteredList[0].Sequence > 99)))
-                    {
-                        // An unsequenced list gets plain tiles, as the section's first build does.
-                        BuildChips(filteredList.Take(_maxInitialChips).ToList(), _stackContentCoachTrainer);
-                    }
-                    else
-                    {
-                        await BuildSequencedChips(aiListToBuild, _stackContentCoachTrainer);
-                    }
+                    await BuildFilteredChips(aiListToBuild, _stackContentCoachTrainer);
 
                     if (filteredList.Count > _maxInitialChips)
                     {

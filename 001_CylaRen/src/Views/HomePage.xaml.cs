@@ -2012,6 +2012,20 @@ namespace CylaRen.Views
             }
         }
 
+        // A filter's result gets sequenced chips, or, when unsequenced, its first chips as the
+        // section's first build does.
+        private async Task BuildFilteredChips(List<AssetInfo> filteredList, StackLayout stackContent)
+        {
+            if (filteredList.Count > 0 && (filteredList[0].Sequence < 1 || filteredList[0].Sequence > 99))
+            {
+                BuildChips(filteredList.Take(_maxInitialChips).ToList(), stackContent);
+            }
+            else
+            {
+                await BuildSequencedChips(filteredList, stackContent);
+            }
+        }
+
         //Filter-ONLY_HomeUser-chips by id
         private async Task<bool> FilterHomeUserChips(FilterChip filterChip, string trainerID = "All")
         {
@@ -2054,15 +2068,7 @@ namespace CylaRen.Views
                     List<AssetInfo> aiListToBuild = filteredList;
                     _homeUserImagePlaylist.Tag2 = filteredList;
                     _stackContentHomeUser.Children.Clear();
-                    if (filteredList[0].Sequence < 1 || filteredList[0].Sequence > 99)
-                    {
-                        // An unsequenced list shows its first chips, as the section's first build does.
-                        BuildChips(filteredList.Take(_maxInitialChips).ToList(), _stackContentHomeUser);
-                    }
-                    else
-                    {
-                        await BuildSequencedChips(aiListToBuild, _stackContentHomeUser);
-                    }
+                    await BuildFilteredChips(aiListToBuild, _stackContentHomeUser);
                     if (filteredList.Count > _maxInitialChips)
                     {
                         BuildMOREPlaylistChip(filteredList[0].CategoryName, _stackContentHomeUser, aiListToBuild,
@@ -2126,15 +2132,7 @@ namespace CylaRen.Views
                     List<AssetInfo> aiListToBuild = filteredList;
                     _coachTrainerImagePlaylist.Tag2 = filteredList;
                     _stackContentCoachTrainer.Children.Clear();
-                    if (filteredList.Count > 0 && (filteredList[0].Sequence < 1 || filteredList[0].Sequence > 99))
-                    {
-                        // An unsequenced list shows its first chips, as the section's first build does.
-                        BuildChips(filteredList.Take(_maxInitialChips).ToList(), _stackContentCoachTrainer);
-                    }
-                    else
-                    {
-                        await BuildSequencedChips(aiListToBuild, _stackContentCoachTrainer);
-                    }
+                    await BuildFilteredChips(aiListToBuild, _stackContentCoachTrainer);
                     if (filteredList.Count > _maxInitialChips)
                     {
                         BuildMOREPlaylistChip(filteredList[0].CategoryName, _stackContentCoachTrainer, aiListToBuild,
@@ -2190,15 +2188,7 @@ namespace CylaRen.Views
                         List<AssetInfo> aiListToBuild = filteredList;
                         _tvpImagePlaylist.Tag2 = filteredList;
                         _stackContentTVP.Children.Clear();
-                        if (filteredList[0].Sequence < 1 || filteredList[0].Sequence > 99)
-                        {
-                            // An unsequenced list shows its first chips, as the section's first build does.
-                            BuildChips(filteredList.Take(_maxInitialChips).ToList(), _stackContentTVP);
-                        }
-                        else
-                        {
-                            await BuildSequencedChips(aiListToBuild, _stackContentTVP);
-                        }
+                        await BuildFilteredChips(aiListToBuild, _stackContentTVP);
                         if (filteredList.Count > _maxInitialChips)
                         {
                             BuildMOREPlaylistChip(filteredList[0].CategoryName, _stackContentTVP, aiListToBuild,
