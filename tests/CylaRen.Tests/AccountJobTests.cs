@@ -9,7 +9,7 @@ using R = CylaRen.Localize.AppResources;
 
 namespace CylaRen.Tests
 {
-    // The account jobs (shared/jobs.md part A) as a user runs them: sign-up, sign-in, password
+    // The account jobs as a user runs them: sign-up, sign-in, password
     // reset and change, e-mail validation, terms, about you, products, account edit, sign-out,
     // language, virtual coaching, the guide PDF, web pages and the tabs.
     public class AccountJobTests : AppTestBase

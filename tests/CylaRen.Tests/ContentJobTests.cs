@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CylaRen.Tests
 {
-    // The content jobs (shared/jobs.md part C) as a user runs them: Home, details, player,
+    // The content jobs as a user runs them: Home, details, player,
     // favourites, playlists, trainers, REV, the Me tab, push notifications and the catalogue sync.
     public class ContentJobTests : AppTestBase
     {

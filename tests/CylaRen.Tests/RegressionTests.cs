@@ -8,10 +8,10 @@ using Xunit;
 
 namespace CylaRen.Tests
 {
-    // Slips of the first commit that gave a wrong result in a job (issue 11), each through the app.
-    public class SlipTests : AppTestBase
+    // Wrong results the app once gave in a job, each checked through the app.
+    public class RegressionTests : AppTestBase
     {
-        public SlipTests(TestServer server) : base(server)
+        public RegressionTests(TestServer server) : base(server)
         {
         }
 
