@@ -86,7 +86,7 @@ namespace CylaRen
                 customNavigationPage = new CustomNavigationPage(new SignUpPage());
                 // The database refresh is discarded rather than awaited, so the page shows at once
                 // and an exception from this task is not observed here.
-                _ = ShouldUpdateDBAsync_2(false);
+                _ = ShouldUpdateDBAsync(false);
             }
             else
             {
@@ -94,7 +94,7 @@ namespace CylaRen
                 // before MainPage is assigned.
                 _ = InitUserAsync();
                 customNavigationPage = new CustomNavigationPage(new MainPage());
-                _ = ShouldUpdateDBAsync_2(true);
+                _ = ShouldUpdateDBAsync(true);
             }
 
 
@@ -165,12 +165,12 @@ namespace CylaRen
             // faulted.
             AppCenter.GetInstallIdAsync().ContinueWith(installId =>
             {
-                LogAppCenter($"AppCenter.InstallId={installId.Result.ToString()}");
+                LogAppCenter($"AppCenter.InstallId={installId.Result}");
             });
 
             Crashes.HasCrashedInLastSessionAsync().ContinueWith(hasCrashed =>
             {
-                LogAppCenter($"Crashes.HasCrashedInLastSession={hasCrashed.Result.ToString()}");
+                LogAppCenter($"Crashes.HasCrashedInLastSession={hasCrashed.Result}");
             });
 
             Crashes.GetLastSessionCrashReportAsync().ContinueWith(report =>
@@ -197,12 +197,12 @@ namespace CylaRen
 
             AppCenter.GetInstallIdAsync().ContinueWith(installId =>
             {
-                LogAppCenter($"AppCenter.InstallId={installId.Result.ToString()}");
+                LogAppCenter($"AppCenter.InstallId={installId.Result}");
             });
 
             Crashes.HasCrashedInLastSessionAsync().ContinueWith(hasCrashed =>
             {
-                LogAppCenter($"Crashes.HasCrashedInLastSession={hasCrashed.Result.ToString()}");
+                LogAppCenter($"Crashes.HasCrashedInLastSession={hasCrashed.Result}");
             });
 
             Crashes.GetLastSessionCrashReportAsync().ContinueWith(report =>
@@ -281,7 +281,7 @@ namespace CylaRen
             ErrorReport report = e.Report;
             if (report.StackTrace != null)
             {
-                LogAppCenter(report.StackTrace.ToString());
+                LogAppCenter(report.StackTrace);
             }
             else if (report.AndroidDetails != null)
             {
@@ -296,7 +296,7 @@ namespace CylaRen
             ErrorReport report = e.Report;
             if (report.StackTrace != null)
             {
-                LogAppCenter(report.StackTrace.ToString());
+                LogAppCenter(report.StackTrace);
             }
             else
             {
@@ -318,7 +318,7 @@ namespace CylaRen
             ErrorReport report = e.Report;
             if (report.StackTrace != null)
             {
-                LogAppCenter(report.StackTrace.ToString());
+                LogAppCenter(report.StackTrace);
             }
             else if (report.AndroidDetails != null)
             {
@@ -342,10 +342,10 @@ namespace CylaRen
         /// App info is fetched before asking the server whether to sync. The method returns false
         /// when no sync is needed, otherwise the sync result.
         /// </summary>
-        private async Task<bool> ShouldUpdateDBAsync_2(bool isUpdateDbAndUI)
+        private async Task<bool> ShouldUpdateDBAsync(bool isUpdateDbAndUI)
         {
             await GetAppInfoAsync();
-            bool b = await RestApi.Instance.ShouldUpdateDBAsync_2();
+            bool b = await RestApi.Instance.ShouldUpdateDBAsync();
             if (b)
             {
                 b = await UpdateDB.Instance.DoSyncDatabase(isUpdateDbAndUI);

@@ -44,8 +44,7 @@ namespace CylaRen
                 iOSTabletLandscape = "LoginBackground-Landscape.png",
             };
 
-            var img = bgImages.Default;
-            BackgroundImageSource = ImageSource.FromFile(img);
+            BackgroundImageSource = ImageSource.FromFile(bgImages.Default);
         }
 
         protected override void OnAppearing()
@@ -81,7 +80,7 @@ namespace CylaRen
 
         //------------------
 
-        internal NavigationPage AppNavigationPage { get { return ((App)Application.Current).MainPage as NavigationPage; } }
+        internal NavigationPage AppNavigationPage { get { return Application.Current.MainPage as NavigationPage; } }
 
         /// <summary>
         /// This setter changes only the bar's text colour, not its background.
@@ -250,10 +249,10 @@ namespace CylaRen
             // Only assets in the "HomeUser" category feed the weekly snapshot.
             if (assetInfo != null && Util.IsSameStringIgnoreCase(assetInfo.CategoryID, "HomeUser"))
             {
-                WeeklySnapshotInfo wlyIn = HoldMe.At.MyWeeklySnapshotInfo;
+                WeeklySnapshotInfo weeklySnapshotInfo = HoldMe.At.MyWeeklySnapshotInfo;
                 // Only views lasting at least half the video length count, e.g. VideoLength 10
                 // needs ViewDuration of 5 or more. A VideoLength of 0 lets every view count.
-                if (wlyIn != null && uvi != null && assetInfo != null && uvi.ViewDuration >= (uvi.VideoLength / 2))
+                if (weeklySnapshotInfo != null && uvi != null && assetInfo != null && uvi.ViewDuration >= (uvi.VideoLength / 2))
                 {
                     // The day key uses the US Central date, so the daily bucket changes at that
                     // zone's midnight whatever the device's zone. The key format must match the
@@ -261,7 +260,7 @@ namespace CylaRen
                     string dtOnlyUSC = Util.ToDateOnly(Util.TodayDateTimeUSCentralFromUtc);
                     dtOnlyUSC = Util.DateDashToYYYYMMDD(dtOnlyUSC);
 
-                    Dictionary<string, SnapshotInfo> diSnapshotInfo = wlyIn.SnapshotThisWeek;
+                    Dictionary<string, SnapshotInfo> diSnapshotInfo = weeklySnapshotInfo.SnapshotThisWeek;
                     if (diSnapshotInfo != null)
                     {
                         SnapshotInfo ssi;
@@ -291,7 +290,7 @@ namespace CylaRen
 
                     // This assigns the same instance back so that the property setter runs after
                     // the in-place change.
-                    HoldMe.At.MyWeeklySnapshotInfo = wlyIn;
+                    HoldMe.At.MyWeeklySnapshotInfo = weeklySnapshotInfo;
                 }
             }
         }

@@ -137,7 +137,7 @@ namespace CylaRen.Tests
                     Assert.False(await api.UpdateLikeOrUnlikeVideoAsync(new UserVideoInfo { UserEmail = email, VideoID = "HU01" }));
                     Assert.False(await api.UpdateAppTrackingAsync(new TrackingInfo()));
                     Assert.False(await api.SendEmailTrainerVirtualCoachingAsync("Anna Reyes"));
-                    Assert.False(await api.ShouldUpdateDBAsync_2());
+                    Assert.False(await api.ShouldUpdateDBAsync());
                     Assert.False(await UpdateDB.Instance.DoSyncDatabase(true));
                 });
             });
@@ -149,12 +149,12 @@ namespace CylaRen.Tests
         static async Task<bool> SyncAsApp()
         {
             await RestApi.Instance.GetAppInfoAsync();
-            bool b = await RestApi.Instance.ShouldUpdateDBAsync_2();
-            if (b)
+            bool synced = await RestApi.Instance.ShouldUpdateDBAsync();
+            if (synced)
             {
-                b = await UpdateDB.Instance.DoSyncDatabase(true);
+                synced = await UpdateDB.Instance.DoSyncDatabase(true);
             }
-            return b;
+            return synced;
         }
 
         static async Task<string> NewAccountAsync(string password)

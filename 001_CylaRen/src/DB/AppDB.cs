@@ -133,41 +133,41 @@ namespace CylaRen.DB
         /// AssetInfo_zhCN can be returned as AssetInfo directly, so this does no copy. A null input
         /// gives null. This version is used as the Converter for ConvertAll.
         /// </summary>
-        private AssetInfo FromAssetInfo_zhCN(AssetInfo_zhCN obj)
+        private AssetInfo FromAssetInfo_zhCN(AssetInfo_zhCN item)
         {
-            if (obj != null)
+            if (item != null)
             {
-                return obj;
+                return item;
             }
 
             return null;
         }
 
-        private AssetInfo FromAssetInfo_esES(AssetInfo_esES obj)
+        private AssetInfo FromAssetInfo_esES(AssetInfo_esES item)
         {
-            if (obj != null)
+            if (item != null)
             {
-                return obj;
+                return item;
             }
 
             return null;
         }
 
-        private AssetInfo FromAssetInfo_frFR(AssetInfo_frFR obj)
+        private AssetInfo FromAssetInfo_frFR(AssetInfo_frFR item)
         {
-            if (obj != null)
+            if (item != null)
             {
-                return obj;
+                return item;
             }
 
             return null;
         }
 
-        private AssetInfo FromAssetInfo_koKR(AssetInfo_koKR obj)
+        private AssetInfo FromAssetInfo_koKR(AssetInfo_koKR item)
         {
-            if (obj != null)
+            if (item != null)
             {
-                return obj;
+                return item;
             }
 
             return null;
@@ -380,11 +380,11 @@ namespace CylaRen.DB
                     // Only the first row is used, so the table is expected to hold one version
                     // row. RepopulateTableAssetDBVersionInfoAsync keeps it to one row.
                     string strQuery = "SELECT DBversion FROM AssetDbVersionInfo";
-                    List<AssetDbVersionInfo> ai = await dbConVersion.QueryAsync<AssetDbVersionInfo>(strQuery);
+                    List<AssetDbVersionInfo> theList = await dbConVersion.QueryAsync<AssetDbVersionInfo>(strQuery);
 
-                    if (ai != null && ai.Count > 0)
+                    if (theList != null && theList.Count > 0)
                     {
-                        av = ai[0];
+                        av = theList[0];
                     }
                 }
             }
@@ -924,18 +924,18 @@ namespace CylaRen.DB
         /// </summary>
         public async Task<List<AssetInfo>> GetAllAssetsAsync()
         {
-            List<AssetInfo> a_in = null;
+            List<AssetInfo> items = null;
 
             if (AppDevice.IsAppCountry_zhCN)
             {
-                a_in = await GetAssetsByCategoryAsync_ChinaRegion("NA");
+                items = await GetAssetsByCategoryAsync_ChinaRegion("NA");
             }
             else
             {
-                a_in = await GetAllAssetsAsync_ByLanguage();
+                items = await GetAllAssetsAsync_ByLanguage();
             }
 
-            return a_in;
+            return items;
         }
 
         public async Task<List<AssetInfo>> GetAllAssetsAsync_ByLanguage()
@@ -1084,8 +1084,8 @@ namespace CylaRen.DB
                     {
                         // The limited query has no ORDER BY, so which rows come back is not fixed.
                         // It differs from the unlimited query.
-                        string str = "SELECT * FROM [AssetInfo] WHERE [CategoryID]=? AND IsActive=1 LIMIT " + maxRows.ToString();
-                        items = await dbCon.QueryAsync<AssetInfo>(str, categoryID);
+                        string strLimitQuery = "SELECT * FROM [AssetInfo] WHERE [CategoryID]=? AND IsActive=1 LIMIT " + maxRows.ToString();
+                        items = await dbCon.QueryAsync<AssetInfo>(strLimitQuery, categoryID);
                     }
                 }
             }
@@ -1114,8 +1114,8 @@ namespace CylaRen.DB
                     }
                     else
                     {
-                        string str = "SELECT * FROM [AssetInfo_zhCN] WHERE [CategoryID]=? AND IsActive=1 LIMIT " + maxRows.ToString();
-                        items = await dbCon_zhCN.QueryAsync<AssetInfo_zhCN>(str, categoryID);
+                        string strLimitQuery = "SELECT * FROM [AssetInfo_zhCN] WHERE [CategoryID]=? AND IsActive=1 LIMIT " + maxRows.ToString();
+                        items = await dbCon_zhCN.QueryAsync<AssetInfo_zhCN>(strLimitQuery, categoryID);
                     }
                 }
             }
@@ -1151,8 +1151,8 @@ namespace CylaRen.DB
                     }
                     else
                     {
-                        string str = "SELECT * FROM [AssetInfo_esES] WHERE [CategoryID]=? AND IsActive=1 LIMIT " + maxRows.ToString();
-                        items = await dbCon_esES.QueryAsync<AssetInfo_esES>(str, categoryID);
+                        string strLimitQuery = "SELECT * FROM [AssetInfo_esES] WHERE [CategoryID]=? AND IsActive=1 LIMIT " + maxRows.ToString();
+                        items = await dbCon_esES.QueryAsync<AssetInfo_esES>(strLimitQuery, categoryID);
                     }
                 }
             }
@@ -1191,8 +1191,8 @@ namespace CylaRen.DB
                     }
                     else
                     {
-                        string str = "SELECT * FROM [AssetInfo_frFR] WHERE [CategoryID]=? AND IsActive=1 LIMIT " + maxRows.ToString();
-                        items = await dbCon.QueryAsync<AssetInfo_frFR>(str, categoryID);
+                        string strLimitQuery = "SELECT * FROM [AssetInfo_frFR] WHERE [CategoryID]=? AND IsActive=1 LIMIT " + maxRows.ToString();
+                        items = await dbCon.QueryAsync<AssetInfo_frFR>(strLimitQuery, categoryID);
                     }
                 }
             }
@@ -1228,8 +1228,8 @@ namespace CylaRen.DB
                     }
                     else
                     {
-                        string str = "SELECT * FROM [AssetInfo_koKR] WHERE [CategoryID]=? AND IsActive=1 LIMIT " + maxRows.ToString();
-                        items = await dbCon.QueryAsync<AssetInfo_koKR>(str, categoryID);
+                        string strLimitQuery = "SELECT * FROM [AssetInfo_koKR] WHERE [CategoryID]=? AND IsActive=1 LIMIT " + maxRows.ToString();
+                        items = await dbCon.QueryAsync<AssetInfo_koKR>(strLimitQuery, categoryID);
                     }
                 }
             }

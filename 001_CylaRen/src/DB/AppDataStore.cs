@@ -131,15 +131,14 @@ namespace CylaRen.DB
         AppDataStore()
         {
 
-            string s = GetDatabasePath();
+            string dbPath = GetDatabasePath();
             // The database file must already exist; otherwise dbCon stays null and later queries
             // fail into StatusMessage.
-            if (Util.IsValidFile(s))
+            if (Util.IsValidFile(dbPath))
             {
                 try
                 {
-                    string sqliteDBPath = GetDatabasePath();
-                    dbCon = new SQLiteAsyncConnection(sqliteDBPath);
+                    dbCon = new SQLiteAsyncConnection(GetDatabasePath());
 
                     // This blocks until the table exists. Errors from Wait() arrive wrapped in
                     // AggregateException.
@@ -167,10 +166,10 @@ namespace CylaRen.DB
                 }
                 finally
                 {
-                    Debug.WriteLine("AppDataStore constructor: FINALLY => {0}", s);
+                    Debug.WriteLine("AppDataStore constructor: FINALLY => {0}", dbPath);
                     // Starts the cache load without awaiting it, so the cache may still be null
                     // just after the constructor returns.
-                    var m = GetAssetsAsync();
+                    _ = GetAssetsAsync();
                 }
             }
 

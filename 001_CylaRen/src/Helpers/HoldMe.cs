@@ -123,7 +123,7 @@ namespace CylaRen.Helpers
                 // time, and a failed send is never retried.
                 _hasSentOneSignalDataTags = true;
                 // Language and country come from local preferences, not the profile, so they
-                // reflect line 86 and the current app language.
+                // reflect the CountryCode stored above and the current app language.
                 var oneSignalTags = new System.Collections.Generic.Dictionary<string, object>
                 {
                     { "user_name", _userInfoResponse.NameFull },
@@ -163,10 +163,10 @@ namespace CylaRen.Helpers
             get
             {
                 List<string> theList = null;
-                UserInfoResponse acco = _userInfoResponse;
-                if (acco != null)
+                UserInfoResponse userInfo = _userInfoResponse;
+                if (userInfo != null)
                 {
-                    string products = acco.ProductName;
+                    string products = userInfo.ProductName;
                     if (Util.NotEmptyNotNA(products))
                     {
                         string[] theProducts = products.Split(',');
@@ -200,7 +200,7 @@ namespace CylaRen.Helpers
         /// <summary>
         /// Prefers the list stored on the device and falls back to the cached profile only when
         /// nothing usable is stored. Stored names are not stripped of brackets, because the stored
-        /// copy is written already stripped at line 208.
+        /// copy is written already stripped by UserRegisteredProducts.
         /// </summary>
         internal List<string> UserRegisteredProductsCollectionLocal
         {
@@ -668,12 +668,12 @@ namespace CylaRen.Helpers
         {
             if (UserTrainerInfoCollection != null && uiInfo != null)
             {
-                var vid = UserTrainerInfoCollection.Find(x => x.TrainerID.Contains(uiInfo.TrainerID));
-                if (vid != null)
+                var uti = UserTrainerInfoCollection.Find(x => x.TrainerID.Contains(uiInfo.TrainerID));
+                if (uti != null)
                 {
-                    vid.LikeTrainer = uiInfo.LikeTrainer;
+                    uti.LikeTrainer = uiInfo.LikeTrainer;
                 }
-                else if (vid == null)
+                else if (uti == null)
                 {
                     UserTrainerInfoCollection.Add(uiInfo);
                 }
@@ -727,7 +727,7 @@ namespace CylaRen.Helpers
                         var ip = await response.Content.ReadAsStringAsync();
                         // Setting DeviceIPAddress here is what lets TrackingInfo and later calls
                         // reuse the address.
-                        ipAddress = DeviceIPAddress = ip.ToString().Trim();
+                        ipAddress = DeviceIPAddress = ip.Trim();
                         await GetGeoLocationAsync(ipAddress);
                     }
                 }
@@ -764,8 +764,7 @@ namespace CylaRen.Helpers
         {
             if (CategoryNameIDInfoList == null)
             {
-                var theList = await AppDB.Instance.GetAllCategoryNameIDInfoAsync();
-                CategoryNameIDInfoList = theList;
+                CategoryNameIDInfoList = await AppDB.Instance.GetAllCategoryNameIDInfoAsync();
             }
 
             return CategoryNameIDInfoList;
@@ -775,8 +774,7 @@ namespace CylaRen.Helpers
         {
             if (FilterTagInfoList == null)
             {
-                var theList = await AppDB.Instance.GetAllFilterTagsAsync();
-                FilterTagInfoList = theList;
+                FilterTagInfoList = await AppDB.Instance.GetAllFilterTagsAsync();
             }
 
             return FilterTagInfoList;
@@ -793,17 +791,16 @@ namespace CylaRen.Helpers
             return _trainerInfoList;
         }
 
-        List<AssetInfo> _allAssetInfoInfoList { get; set; }
-        internal void ResetAssetCache() { _allAssetInfoInfoList = null; }
+        List<AssetInfo> _allAssetInfoList { get; set; }
+        internal void ResetAssetCache() { _allAssetInfoList = null; }
         internal async Task<List<AssetInfo>> GetAllAssetsAsync()
         {
-            if (_allAssetInfoInfoList == null)
+            if (_allAssetInfoList == null)
             {
-                var theList = await AppDB.Instance.GetAllAssetsAsync();
-                _allAssetInfoInfoList = theList;
+                _allAssetInfoList = await AppDB.Instance.GetAllAssetsAsync();
             }
 
-            return _allAssetInfoInfoList;
+            return _allAssetInfoList;
         }
         /// <summary>
         /// Fills the shared asset cache if needed, then returns only active assets matching both
@@ -812,14 +809,14 @@ namespace CylaRen.Helpers
         internal async Task<List<AssetInfo>> GetAssetsByCategoryAsync(string categoryID, string productID = "Plate")
         {
             List<AssetInfo> theList = null;
-            if (_allAssetInfoInfoList == null)
+            if (_allAssetInfoList == null)
             {
-                var at = await this.GetAllAssetsAsync();
+                await this.GetAllAssetsAsync();
             }
 
-            if (_allAssetInfoInfoList != null)
+            if (_allAssetInfoList != null)
             {
-                theList = _allAssetInfoInfoList.FindAll(ai =>
+                theList = _allAssetInfoList.FindAll(ai =>
                     ai.CategoryID == categoryID &&
                     ai.ProductID == productID &&
                     ai.IsActive == true);
@@ -829,9 +826,7 @@ namespace CylaRen.Helpers
         }
         internal async Task<List<AssetInfo>> GetAssetsByTrainerAsync(string trainerID, string categoryID = "NA")
         {
-            var theList = await AppDB.Instance.GetAssetsByTrainerAsync(trainerID, categoryID);
-
-            return theList;
+            return await AppDB.Instance.GetAssetsByTrainerAsync(trainerID, categoryID);
         }
 
         internal WeeklySnapshotInfo MyWeeklySnapshotInfo { get; set; }

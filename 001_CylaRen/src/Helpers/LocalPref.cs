@@ -153,12 +153,9 @@ namespace CylaRen.Helpers
             return Preferences.Get(KeyProdSerial, "NA");
         }
 
-        /// <summary>
-        /// The parameter name does not matter; the value is stored under the user type key.
-        /// </summary>
-        public static void SetUserType(string prodSerialNum)
+        public static void SetUserType(string userType)
         {
-            Preferences.Set(KeyUserType, prodSerialNum);
+            Preferences.Set(KeyUserType, userType);
         }
 
         public static string GetUserType()

@@ -70,7 +70,7 @@ namespace CylaRen.Services
         /// <summary>
         /// True when the server's catalogue version is not the one AppDB holds.
         /// </summary>
-        public async Task<bool> ShouldUpdateDBAsync_2()
+        public async Task<bool> ShouldUpdateDBAsync()
         {
             AssetDbVersionInfo serverVersion = await GetCatalogVersionAsync();
             if (serverVersion == null)
