@@ -73,7 +73,6 @@ namespace CylaRen.Views
 
         void SetBackgroundImageShared()
         {
-            var isTablet = AppDevice.IsTablet;
             var imageSource = "pp_rev_home_750x900.png";
 
             imageBackground.Aspect = Aspect.AspectFill;
@@ -274,9 +273,7 @@ namespace CylaRen.Views
             var actionBtn = sender as CardViewChipButton;
             if (actionBtn != null && actionBtn.Tag != null)
             {
-                var tappedObject = actionBtn.Tag;
-
-                var aiList = tappedObject as List<AssetInfo>;
+                var aiList = actionBtn.Tag as List<AssetInfo>;
                 if (aiList != null)
                 {
                     await NavigateToPlaylistOrDetailsPage(aiList, actionBtn.Tag2 as PlaylistHeaderInfo);
@@ -308,9 +305,7 @@ namespace CylaRen.Views
             CardViewFrame cf = sender as CardViewFrame;
             if (cf != null && cf.Tag != null)
             {
-                var tappedObject = cf.Tag;
-
-                var aiList = tappedObject as List<AssetInfo>;
+                var aiList = cf.Tag as List<AssetInfo>;
                 if (aiList != null)
                 {
                     var sortedPlayList = aiList.OrderBy(sequence => sequence.RowID).ToList();
@@ -340,10 +335,10 @@ namespace CylaRen.Views
         async Task OnSectionImagePlaylistTapped_ShowSectionPlaylist(object sender)
         {
             var image = sender as ImageEx;
-            if (image != null && image != null)
+            if (image != null)
             {
                 var filteredList = image.Tag2 as List<AssetInfo>;
-                if (filteredList != null && filteredList != null)
+                if (filteredList != null)
                 {
                     bool isShowAll = false;
                     PlaylistHeaderInfo playlistHeaderInfoAll = null;
@@ -357,14 +352,14 @@ namespace CylaRen.Views
                         var chip = _homeUserChipGroup.Items[0] as FilterChip;
                         if (chip != null && chip.IsSelected)
                         {
-                            var catName = await AppDB.Instance.GetCategoryNameIDInfoAsync("200");
-                            if (catName != null)
+                            var categoryNameIDInfo = await AppDB.Instance.GetCategoryNameIDInfoAsync("200");
+                            if (categoryNameIDInfo != null)
                             {
                                 isShowAll = true;
                                 playlistHeaderInfoAll = new PlaylistHeaderInfo()
                                 {
-                                    Title = catName.CategoryName,
-                                    PlaylistDescription = catName.PlaylistDescription
+                                    Title = categoryNameIDInfo.CategoryName,
+                                    PlaylistDescription = categoryNameIDInfo.PlaylistDescription
                                 };
                             }
                         }
@@ -405,10 +400,10 @@ namespace CylaRen.Views
         async Task OnChipTapped_ShowDetailsOrPlaylist(object sender)
         {
             var cf = sender as CardViewFrame;
-            if (cf != null && cf != null)
+            if (cf != null)
             {
                 var list = cf.Tag2 as List<AssetInfo>;
-                if (list != null && list != null)
+                if (list != null)
                 {
                     bool isTappedOn3DotsMoreChip = false;
                     // Playlist tiles are ordered by PlaylistSequence. The "more" tile, titled as
@@ -455,10 +450,8 @@ namespace CylaRen.Views
                 }
                 else
                 {
-                    var tappedObject = cf.Tag;
-
-                    var assetInfo = tappedObject as AssetInfo;
-                    if (assetInfo != null && assetInfo != null)
+                    var assetInfo = cf.Tag as AssetInfo;
+                    if (assetInfo != null)
                     {
                         await Navigation.PushAsync(new DetailsPage(assetInfo, null, 11));
                         await AnalyticsAppTrackingAsync("OnHome_REV_" + assetInfo.CategoryID + "_ChipImage", assetInfo.CategoryID, "REV_Home", "REV_HomeChip",
@@ -475,12 +468,10 @@ namespace CylaRen.Views
         async Task OnChipPlayButtonClicked_PlayVideo(object sender)
         {
             var actionBtn = sender as ActionButtonIconCircular;
-            if (actionBtn != null && actionBtn != null)
+            if (actionBtn != null)
             {
-                var tappedObject = actionBtn.Tag;
-
-                var assetInfo = tappedObject as AssetInfo;
-                if (assetInfo != null && assetInfo != null)
+                var assetInfo = actionBtn.Tag as AssetInfo;
+                if (assetInfo != null)
                 {
                     await PlayVideoBase(assetInfo, true);
 
@@ -599,8 +590,7 @@ namespace CylaRen.Views
                     ellipsisColor = "black";
                 }
 
-                var stackLayoutEllipsis = BuildEllipsis(ellipsisColor);
-                stackLayout.Children.Add(stackLayoutEllipsis);
+                stackLayout.Children.Add(BuildEllipsis(ellipsisColor));
 
                 // The wrapper list holds only the synthetic "more" asset. BuildChips renders it as
                 // one tile whose playlist is distinctList.
@@ -616,21 +606,21 @@ namespace CylaRen.Views
             var ellipsis2 = new ImageEx();
             var ellipsis3 = new ImageEx();
 
-            var imageSource = "CylaRen.Images.";
+            var resourcePrefix = "CylaRen.Images.";
             if (Util.IsSameStringIgnoreCase(ellipsisColor, "white"))
             {
-                ellipsis1.Source = ImageSource.FromResource(imageSource + "dotwhite_24dp.png");
-                ellipsis2.Source = ImageSource.FromResource(imageSource + "dotwhite_24dp.png");
-                ellipsis3.Source = ImageSource.FromResource(imageSource + "dotwhite_24dp.png");
+                ellipsis1.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png");
+                ellipsis2.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png");
+                ellipsis3.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png");
             }
             else if (Util.IsSameStringIgnoreCase(ellipsisColor, "black"))
             {
-                ellipsis1.Source = ImageSource.FromResource(imageSource + "dotblack_24dp.png");
-                ellipsis2.Source = ImageSource.FromResource(imageSource + "dotblack_24dp.png");
-                ellipsis3.Source = ImageSource.FromResource(imageSource + "dotblack_24dp.png");
+                ellipsis1.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png");
+                ellipsis2.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png");
+                ellipsis3.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png");
             }
 
-            var stackEllipsis = new StackLayout
+            return new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 VerticalOptions = LayoutOptions.Center,
@@ -643,8 +633,6 @@ namespace CylaRen.Views
                     ellipsis3,
                 }
             };
-
-            return stackEllipsis;
         }
 
         /// <summary>
@@ -769,20 +757,19 @@ namespace CylaRen.Views
             _baseEnglishFilterTagInfoList?.Clear();
             _baseEnglishFilterTagInfoList = await HoldMe.At.GetAllFilterTagsAsync();
 
-            var aiListHero = await HoldMe.At.GetAssetsByCategoryAsync("REV_HomeUser", "REV");
-            var aiList = aiListHero;
+            var aiList = await HoldMe.At.GetAssetsByCategoryAsync("REV_HomeUser", "REV");
 
             if (aiList != null && aiList.Count > 0)
             {
                 PlaylistHeaderInfo playlistHeaderInfo = new PlaylistHeaderInfo();
 
-                var catName = await AppDB.Instance.GetCategoryNameIDInfoAsync("200");
-                if (catName != null)
+                var categoryNameIDInfo = await AppDB.Instance.GetCategoryNameIDInfoAsync("200");
+                if (categoryNameIDInfo != null)
                 {
                     playlistHeaderInfo = new PlaylistHeaderInfo()
                     {
-                        Title = catName.CategoryName,
-                        PlaylistDescription = catName.PlaylistDescription
+                        Title = categoryNameIDInfo.CategoryName,
+                        PlaylistDescription = categoryNameIDInfo.PlaylistDescription
                     };
                 }
 
@@ -791,16 +778,16 @@ namespace CylaRen.Views
                 // it appears under several filter tags.
                 var distinctList = aiList.Select(c => c.VideoID).Distinct().Select(c => aiList.FirstOrDefault(r => r.VideoID == c)).ToList();
 
-                var cf = new CardViewHeader_REV(distinctList, playlistHeaderInfo);
+                var cardHeader = new CardViewHeader_REV(distinctList, playlistHeaderInfo);
 
-                cf.StartButton.Clicked += OnHeaderStartButton_Clicked;
+                cardHeader.StartButton.Clicked += OnHeaderStartButton_Clicked;
                 // The start button's Tag2 mirrors the card frame's Tag3, so the button and an
                 // image tap open the playlist with the same header.
-                cf.StartButton.Tag2 = cf.CardFrame.Tag3;
+                cardHeader.StartButton.Tag2 = cardHeader.CardFrame.Tag3;
 
                 TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer() { NumberOfTapsRequired = 1 };
                 tapGestureRecognizer.Tapped += OnHeaderImageGestureReconizer_Tapped;
-                cf.CardFrame.GestureRecognizers.Add(tapGestureRecognizer);
+                cardHeader.CardFrame.GestureRecognizers.Add(tapGestureRecognizer);
 
                 var separatorBottom = new SfButton()
                 {
@@ -809,9 +796,9 @@ namespace CylaRen.Views
                     BackgroundGradient = HoldMe.At.BlueDividerGradientBrush
                 };
 
-                cf.CardFrame.Margin = new Thickness(0, 0, 0, -20);
+                cardHeader.CardFrame.Margin = new Thickness(0, 0, 0, -20);
 
-                stackLayoutHeader.Children.Add(cf.CardFrame);
+                stackLayoutHeader.Children.Add(cardHeader.CardFrame);
                 stackLayoutHeader.Children.Add(separatorBottom);
             }
 
@@ -897,25 +884,25 @@ namespace CylaRen.Views
                 {
                     // Only trainers flagged for this section are offered. With a single trainer,
                     // no "All" entry is inserted, so the list holds just that name.
-                    var tilist = trainerList.FindAll(ti => ti.IsInSectionREVHomeUser);
+                    var trainersInSection = trainerList.FindAll(ti => ti.IsInSectionREVHomeUser);
 
-                    if (tilist != null && tilist.Count > 0)
+                    if (trainersInSection != null && trainersInSection.Count > 0)
                     {
                         List<string> comboboxSource = new List<string>();
-                        foreach (TrainerInfo tia in tilist)
+                        foreach (TrainerInfo trainerInfo in trainersInSection)
                         {
-                            comboboxSource.Add(tia.Name);
+                            comboboxSource.Add(trainerInfo.Name);
                         }
 
                         hasTrainers = true;
 
-                        if (tilist.Count > 1)
+                        if (trainersInSection.Count > 1)
                         {
                             comboboxSource.Insert(0, AppResources.TitleAll);
                         }
 
                         trainersComboBox.ComboBoxSource = comboboxSource;
-                        trainersComboBox.Tag = tilist;
+                        trainersComboBox.Tag = trainersInSection;
                     }
                 }
 
@@ -1095,24 +1082,24 @@ namespace CylaRen.Views
                 var trainerList = await HoldMe.At.GetAllTrainerInfoAsync();
                 if (trainerList != null && trainerList.Count > 0)
                 {
-                    var tilist = trainerList.FindAll(ti => ti.IsInSectionREVCoachTrainer);
-                    if (tilist != null && tilist.Count > 0)
+                    var trainersInSection = trainerList.FindAll(ti => ti.IsInSectionREVCoachTrainer);
+                    if (trainersInSection != null && trainersInSection.Count > 0)
                     {
                         List<string> comboboxSource = new List<string>();
-                        foreach (TrainerInfo tia in tilist)
+                        foreach (TrainerInfo trainerInfo in trainersInSection)
                         {
-                            comboboxSource.Add(tia.Name);
+                            comboboxSource.Add(trainerInfo.Name);
                         }
 
                         hasTrainers = true;
 
-                        if (tilist.Count > 1)
+                        if (trainersInSection.Count > 1)
                         {
                             comboboxSource.Insert(0, AppResources.TitleAll);
                         }
 
                         trainersComboBox.ComboBoxSource = comboboxSource;
-                        trainersComboBox.Tag = tilist;
+                        trainersComboBox.Tag = trainersInSection;
                     }
                 }
 
@@ -1260,17 +1247,17 @@ namespace CylaRen.Views
                     {
                         PlaylistHeaderInfo playlistHeaderInfo = null;
 
-                        var catName = await AppDB.Instance.GetCategoryNameIDInfoAsync(listCatNameID[0].CategoryNameID);
-                        if (catName != null && catName.IsActive)
+                        var categoryNameIDInfo = await AppDB.Instance.GetCategoryNameIDInfoAsync(listCatNameID[0].CategoryNameID);
+                        if (categoryNameIDInfo != null && categoryNameIDInfo.IsActive)
                         {
                             assetInfo = new AssetInfo();
-                            assetInfo.Title = catName.CategoryName;
-                            assetInfo.Description = catName.PlaylistDescription;
+                            assetInfo.Title = categoryNameIDInfo.CategoryName;
+                            assetInfo.Description = categoryNameIDInfo.PlaylistDescription;
                             assetInfo.ImageName = listCatNameID[0].ImageName;
                             assetInfo.ImageUrl = listCatNameID[0].ImageUrl;
                             assetInfo.XImageUrl = listCatNameID[0].XImageUrl;
 
-                            playlistHeaderInfo = new PlaylistHeaderInfo() { Title = catName.CategoryName, PlaylistDescription = catName.PlaylistDescription };
+                            playlistHeaderInfo = new PlaylistHeaderInfo() { Title = categoryNameIDInfo.CategoryName, PlaylistDescription = categoryNameIDInfo.PlaylistDescription };
 
                             chipCount++;
                             aiListToBuild.Add(assetInfo);
@@ -1300,7 +1287,7 @@ namespace CylaRen.Views
 
                         if (ai != null)
                         {
-                            if ((ai.Sequence > 10) || (ai.Sequence == 99))
+                            if ((ai.Sequence > _maxInitialChips) || (ai.Sequence == 99))
                             {
                                 aiListToBuild.Add(ai);
                                 chipCount++;
@@ -1327,8 +1314,6 @@ namespace CylaRen.Views
         {
             if (aiList != null && aiList.Count > 0)
             {
-                var cardViewChip = new CardViewChip();
-
                 var buildingCardViewChips = new BuildCardViewChips(aiList, 100, assetInfoPlaylist, playlistHeaderInfo);
 
                 if (buildingCardViewChips != null)
@@ -1338,16 +1323,16 @@ namespace CylaRen.Views
                     {
                         var thicknessChipSide = new Thickness(10, 0, 0, 0);
 
-                        foreach (var cardViewChip1 in cardViewCollection)
+                        foreach (var cardViewChip in cardViewCollection)
                         {
-                            if (cardViewChip1 != null)
+                            if (cardViewChip != null)
                             {
-                                if (cardViewChip1.PlayButton != null)
+                                if (cardViewChip.PlayButton != null)
                                 {
-                                    cardViewChip1.PlayButton.Clicked += OnChipPlayButton_Clicked;
+                                    cardViewChip.PlayButton.Clicked += OnChipPlayButton_Clicked;
                                 }
 
-                                var frame = cardViewChip1.CardFrame;
+                                var frame = cardViewChip.CardFrame;
                                 if (frame != null)
                                 {
                                     TapGestureRecognizer tapGestureRecognizerChip = new TapGestureRecognizer()
@@ -1548,14 +1533,14 @@ namespace CylaRen.Views
                 chip.IsSelected = true;
                 // Crimson-backed chips turn gray when selected. Any other chip gets white text on
                 // the primary colour. DeselectChip reverses exactly these two pairs.
-                if (((SfButton)chip).BackgroundColor == Color.Crimson)
+                if (chip.BackgroundColor == Color.Crimson)
                 {
-                    ((SfButton)chip).BackgroundColor = Color.Gray;
+                    chip.BackgroundColor = Color.Gray;
                 }
                 else
                 {
-                    ((SfButton)chip).TextColor = Color.White;
-                    ((SfButton)chip).BackgroundColor = Constants.AppColorPrimary;
+                    chip.TextColor = Color.White;
+                    chip.BackgroundColor = Constants.AppColorPrimary;
                 }
             }
         }
@@ -1565,14 +1550,14 @@ namespace CylaRen.Views
             if (chip != null)
             {
                 chip.IsSelected = false;
-                if (((SfButton)chip).BackgroundColor == Color.Gray)
+                if (chip.BackgroundColor == Color.Gray)
                 {
-                    ((SfButton)chip).BackgroundColor = Color.Crimson;
+                    chip.BackgroundColor = Color.Crimson;
                 }
                 else
                 {
-                    ((SfButton)chip).TextColor = _categoryChipTextColor;
-                    ((SfButton)chip).BackgroundColor = _categoryFilterChipBackgroundColor;
+                    chip.TextColor = _categoryChipTextColor;
+                    chip.BackgroundColor = _categoryFilterChipBackgroundColor;
                 }
             }
         }

@@ -250,8 +250,7 @@ namespace CylaRen.Views
         //Header-Logos-1 Tap to Access Menu Bar
         private async void OnHomeToobarItem_Clicked(object sender, EventArgs e)
         {
-            MainPage mainPage = new MainPage();
-            await Navigation.PushAsync(mainPage);
+            await Navigation.PushAsync(new MainPage());
             // The main page is pushed and then the stack is popped to its root, returning to the
             // root page.
             await Navigation.PopToRootAsync();
@@ -344,10 +343,10 @@ namespace CylaRen.Views
         //Sections-HomeUser-Filter-Tags (Recovery | Pre_Workout | Post_Workout)
         private void OnHomeUserFilterTagChip_Clicked(object sender, EventArgs e)
         {
-            var qualityBuildupChip = sender as FilterChip;
-            if (qualityBuildupChip != null)
+            var filterChip = sender as FilterChip;
+            if (filterChip != null)
             {
-                FilterHomeUserChips(qualityBuildupChip);
+                FilterHomeUserChips(filterChip);
             }
         }
 
@@ -427,24 +426,23 @@ namespace CylaRen.Views
             {
                 if (cardViewChipButton.Tag != null)
                 {
-                    object obj = cardViewChipButton.Tag;
-                    if (obj is List<AssetInfo> aiList)
+                    if (cardViewChipButton.Tag is List<AssetInfo> aiList)
                     {
                         await NavigateToPlaylistOrDetailsPage(aiList, cardViewChipButton.Tag2 as PlaylistHeaderInfo);
 
                         // Analytics-Passing-Parameters
-                        var field1CategoryName = GetCategoryNameEnglish(aiList[0].CategoryNameID);
+                        var categoryNameEnglish = GetCategoryNameEnglish(aiList[0].CategoryNameID);
 
-                        var videoName = "Home";
+                        var fromPageName = "Home";
 
-                        var field3PageName = "HomeHeroSpaceStartButton";
+                        var tapLocationOnHome = "HomeHeroSpaceStartButton";
                         if (aiList.Count == 1)
                         {
-                            await AnalyticsAppTrackingAsync("OnHome_HeroSpace_StartButton", aiList[0].CategoryID, videoName, field3PageName, "Details", "Details", aiList[0].FilterTagID, field1CategoryName);
+                            await AnalyticsAppTrackingAsync("OnHome_HeroSpace_StartButton", aiList[0].CategoryID, fromPageName, tapLocationOnHome, "Details", "Details", aiList[0].FilterTagID, categoryNameEnglish);
                         }
                         else if (aiList.Count > 1)
                         {
-                            await AnalyticsAppTrackingAsync("OnHome_HeroSpace_StartButton", aiList[0].CategoryID, videoName, field3PageName, "Playlist", "Playlist", aiList[0].FilterTagID, field1CategoryName);
+                            await AnalyticsAppTrackingAsync("OnHome_HeroSpace_StartButton", aiList[0].CategoryID, fromPageName, tapLocationOnHome, "Playlist", "Playlist", aiList[0].FilterTagID, categoryNameEnglish);
                         }
                         // Analytics-Passing-Parameters
                     }
@@ -461,8 +459,7 @@ namespace CylaRen.Views
             {
                 if (cardViewFrame.Tag != null)
                 {
-                    object obj = cardViewFrame.Tag;
-                    if (obj is List<AssetInfo> aiList)
+                    if (cardViewFrame.Tag is List<AssetInfo> aiList)
                     {
                         //sort list based on RowID
                         List<AssetInfo> sortedPlayList = aiList.OrderBy(sequence => sequence.RowID).ToList();
@@ -473,18 +470,18 @@ namespace CylaRen.Views
                         #region Analytics
                         // Analytics-Passing-Parameters
                         var assetInfo = sortedPlayList[0];
-                        var field1CategoryName = GetCategoryNameEnglish(assetInfo.CategoryNameID);
+                        var categoryNameEnglish = GetCategoryNameEnglish(assetInfo.CategoryNameID);
 
-                        var videoName = "Home";
+                        var fromPageName = "Home";
 
-                        var field3PageName = "HomeHeroSpace";
+                        var tapLocationOnHome = "HomeHeroSpace";
                         if (aiList.Count == 1)
                         {
-                            await AnalyticsAppTrackingAsync("OnHome_HeroSpace", assetInfo.CategoryID, videoName, field3PageName, "Details", "Details", assetInfo.FilterTagID, field1CategoryName);
+                            await AnalyticsAppTrackingAsync("OnHome_HeroSpace", assetInfo.CategoryID, fromPageName, tapLocationOnHome, "Details", "Details", assetInfo.FilterTagID, categoryNameEnglish);
                         }
                         else if (aiList.Count > 1)
                         {
-                            await AnalyticsAppTrackingAsync("OnHome_HeroSpace", assetInfo.CategoryID, videoName, field3PageName, "Playlist", "Playlist", assetInfo.FilterTagID, field1CategoryName);
+                            await AnalyticsAppTrackingAsync("OnHome_HeroSpace", assetInfo.CategoryID, fromPageName, tapLocationOnHome, "Playlist", "Playlist", assetInfo.FilterTagID, categoryNameEnglish);
                         }
                         // Analytics-Passing-Parameters
                         #endregion
@@ -516,10 +513,10 @@ namespace CylaRen.Views
                         #region Analytics
                         // Analytics-Passing-Parameters
                         var assetInfo = sortedPlayList[0];
-                        var field1CategoryName = GetCategoryNameEnglish(assetInfo.CategoryNameID);
+                        var categoryNameEnglish = GetCategoryNameEnglish(assetInfo.CategoryNameID);
 
                         await AnalyticsAppTrackingAsync("OnHome_" + assetInfo.CategoryID + "_PlaylistIcon", assetInfo.CategoryID, fromPageName: "Home",
-                            "HomePlaylistIcon", "Playlist", "Playlist", assetInfo.FilterTagID, field1CategoryName);
+                            "HomePlaylistIcon", "Playlist", "Playlist", assetInfo.FilterTagID, categoryNameEnglish);
                         // Analytics-Passing-Parameters
                         #endregion
                     }
@@ -598,8 +595,7 @@ namespace CylaRen.Views
                     else
                     {
                         //check exact type
-                        var obj = cardViewFrame.Tag;
-                        if (obj is AssetInfo assetInfo)
+                        if (cardViewFrame.Tag is AssetInfo assetInfo)
                         {
                             await Navigation.PushAsync(new DetailsPage(assetInfo));
 
@@ -622,8 +618,7 @@ namespace CylaRen.Views
             {
                 if (actionButtonIconCircular != null)
                 {
-                    var obj = actionButtonIconCircular.Tag;
-                    if (obj is AssetInfo assetInfo)
+                    if (actionButtonIconCircular.Tag is AssetInfo assetInfo)
                     {
                         await PlayVideoBase(assetInfo);
 
@@ -735,8 +730,7 @@ namespace CylaRen.Views
                 {
                     ellipsisColor = "black";
                 }
-                var sl = BuildEllipsis(ellipsisColor);
-                stackLayout.Children.Add(sl);
+                stackLayout.Children.Add(BuildEllipsis(ellipsisColor));
 
                 // The MORE chip is one synthetic asset whose playlist is the section's full
                 // distinct list. The temporary list is cleared after building.
@@ -769,14 +763,13 @@ namespace CylaRen.Views
                 dotImage03.Source = ImageSource.FromResource(imagePathResource + "dotblack_24dp.png");
             }
 
-            var stackLayout = new StackLayout()
+            return new StackLayout()
             {
                 Orientation = StackOrientation.Horizontal,
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
                 Children = { dotImage01, dotImage02, dotImage03 }
             };
-            return stackLayout;
         }
 
         private void SubscribeUpdateDB(bool subscribe)
@@ -1038,7 +1031,7 @@ namespace CylaRen.Views
                 labelRecommended.TextColor = Color.White;
                 labelRecommended.HorizontalOptions = LayoutOptions.Start;
   
-                var colSections = new RowDefinitionCollection()
+                var rowSections = new RowDefinitionCollection()
                 {
                     new RowDefinition{Height = new GridLength(1, GridUnitType.Star)},
                     new RowDefinition{Height = new GridLength(3.3, GridUnitType.Star)},
@@ -1047,7 +1040,7 @@ namespace CylaRen.Views
                 {
                     RowSpacing = 4,
                     Margin = new Thickness(-5, 0, 0, 10),
-                    RowDefinitions = colSections
+                    RowDefinitions = rowSections
                 };
                 gridSectionTitle.Children.Add(labelRecommended, 0, 0);
                 gridSectionTitle.Children.Add(scrollViewRecommended, 0, 1);
@@ -1212,7 +1205,7 @@ namespace CylaRen.Views
                 labelRecommended.TextColor = Color.White;
                 labelRecommended.HorizontalOptions = LayoutOptions.Start;
 
-                var colSections = new RowDefinitionCollection()
+                var rowSections = new RowDefinitionCollection()
                 {
                     new RowDefinition{Height = new GridLength(1, GridUnitType.Star)},
                     new RowDefinition{Height = new GridLength(3.3, GridUnitType.Star)},
@@ -1221,7 +1214,7 @@ namespace CylaRen.Views
                 {
                     RowSpacing = 4,
                     Margin = new Thickness(-5, 0, 0, 10),
-                    RowDefinitions = colSections
+                    RowDefinitions = rowSections
                 };
                 gridSectionTitle.Children.Add(labelRecommended, 0, 0);
                 gridSectionTitle.Children.Add(scrollViewRecommended, 0, 1);
@@ -1851,7 +1844,7 @@ namespace CylaRen.Views
             if ((aiList != null) && (stackLayout != null))
             {
                 AssetInfo aiPlaylistChip = null;
-                List<AssetInfo> listCatNameID = null;
+                List<AssetInfo> listSequenceNumber = null;
                 List<AssetInfo> aiListToBuild = new List<AssetInfo>();
 
                 // Only sequence slots 1 through _maxInitialChips (10) are scanned. Each slot that
@@ -1863,16 +1856,16 @@ namespace CylaRen.Views
                     aiListToBuild.Clear(); //Reset for building Chips-With-PlaylistName (3-dots)
                     // One slot can hold several assets. For example, three assets with Sequence 2
                     // become a single playlist chip whose playlist is those three assets.
-                    listCatNameID = aiList.FindAll(ai => ai.Sequence == sequenceNumber);
-                    if (listCatNameID != null)
+                    listSequenceNumber = aiList.FindAll(ai => ai.Sequence == sequenceNumber);
+                    if (listSequenceNumber != null)
                     {
-                        if (listCatNameID.Count > 0)
+                        if (listSequenceNumber.Count > 0)
                         {
                             PlaylistHeaderInfo playlistHeaderInfo = null;
 
                             // The category lookup uses the first asset of the slot, so all assets
                             // sharing a sequence number are treated as one category.
-                            var categoryNameIDInfo = await DB.AppDB.Instance.GetCategoryNameIDInfoAsync(listCatNameID[0].CategoryNameID);
+                            var categoryNameIDInfo = await DB.AppDB.Instance.GetCategoryNameIDInfoAsync(listSequenceNumber[0].CategoryNameID);
                             if (categoryNameIDInfo != null) {
                                 if (categoryNameIDInfo.IsActive == true)
                                 {
@@ -1883,9 +1876,9 @@ namespace CylaRen.Views
                                     {
                                         Title = categoryNameIDInfo.CategoryName,
                                         Description = categoryNameIDInfo.PlaylistDescription,
-                                        ImageName = listCatNameID[0].ImageName,
-                                        ImageUrl = listCatNameID[0].ImageUrl,
-                                        XImageUrl = listCatNameID[0].XImageUrl
+                                        ImageName = listSequenceNumber[0].ImageName,
+                                        ImageUrl = listSequenceNumber[0].ImageUrl,
+                                        XImageUrl = listSequenceNumber[0].XImageUrl
                                     };
 
                                     playlistHeaderInfo = new PlaylistHeaderInfo
@@ -1897,7 +1890,7 @@ namespace CylaRen.Views
                                     ++chipCount;
                                     aiListToBuild.Add(aiPlaylistChip);
                                     BuildChips(aiListToBuild, stackLayout,
-                                        listCatNameID, playlistHeaderInfo);
+                                        listSequenceNumber, playlistHeaderInfo);
                                 }
                                 else
                                 {
@@ -1905,13 +1898,13 @@ namespace CylaRen.Views
                                     // as one chip, but its assets are shown individually with no
                                     // playlist header.
                                     ++chipCount;
-                                    BuildChips(listCatNameID, stackLayout);
+                                    BuildChips(listSequenceNumber, stackLayout);
                                 }
                             }
                             else
                             {
                                 ++chipCount;
-                                BuildChips(listCatNameID, stackLayout);
+                                BuildChips(listSequenceNumber, stackLayout);
                             }
                         }
                     }
@@ -1938,7 +1931,7 @@ namespace CylaRen.Views
                                     // Only assets with Sequence above 10, or exactly 99, qualify
                                     // here. Sequence 0 or negative values are never shown by this
                                     // method.
-                                    if (ai.Sequence > 10 || ai.Sequence == 99)
+                                    if (ai.Sequence > _maxInitialChips || ai.Sequence == 99)
                                     {
                                         aiListToBuild.Add(ai);
                                         ++chipCount;
@@ -2321,9 +2314,8 @@ namespace CylaRen.Views
         private Notification OnOneSignal_NotificationReceived(Notification notification)
         {            
             // The group message is logged as the final analytics field for received notifications.
-            string value = notification.groupMessage;
 
-            AnalyticsAppTrackingAsync("OnPushNormal_Received", "PushReceived", "NormalPush", "NormalPushReceived", "NoPage", "NoPage", "NoPage", value);
+            AnalyticsAppTrackingAsync("OnPushNormal_Received", "PushReceived", "NormalPush", "NormalPushReceived", "NoPage", "NoPage", "NoPage", notification.groupMessage);
 
             // The notification is returned unchanged, so OneSignal still displays it in the
             // foreground.

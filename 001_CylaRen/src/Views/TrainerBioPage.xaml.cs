@@ -233,7 +233,6 @@ namespace CylaRen.Views
         {
             if (sender is FilterChip chip)
             {
-                var values = chip.Tag;
             }
         }
 
@@ -255,8 +254,7 @@ namespace CylaRen.Views
             {
                 if (btn != null)
                 {
-                    var values = btn.Tag;
-                    if (values is AssetInfo ai)
+                    if (btn.Tag is AssetInfo ai)
                     {
                         if (ai != null)
                         {
@@ -279,8 +277,7 @@ namespace CylaRen.Views
                 if (img != null)
                 {
                     // For sectionItems, the AssetInfoPlaylist (aiList) is stored in img.Tag2;
-                    var values = img.Tag2;
-                    if (values is List<AssetInfo> list)
+                    if (img.Tag2 is List<AssetInfo> list)
                     {
                         if (list != null)
                         {
@@ -295,8 +292,7 @@ namespace CylaRen.Views
                                 // Analytics uses the first item after sorting, so it refers to the
                                 // lowest RowID.
                                 AssetInfo ai = sortedPlayList[0];
-                                string ellipsisTitle = GetCategoryNameEnglish(ai.CategoryNameID);
-                                await AnalyticsAppTrackingAsync("OnTrainers_" + ai.CategoryID + "_PlaylistIcon", ai.CategoryID, "Trainers", "HomePlaylistIcon", "Playlist", "Playlist", ai.FilterTagID, ellipsisTitle);
+                                await AnalyticsAppTrackingAsync("OnTrainers_" + ai.CategoryID + "_PlaylistIcon", ai.CategoryID, "Trainers", "HomePlaylistIcon", "Playlist", "Playlist", ai.FilterTagID, GetCategoryNameEnglish(ai.CategoryNameID));
                             }
                         }
                     }
@@ -315,8 +311,7 @@ namespace CylaRen.Views
                 if (frame != null)
                 {
                     // For sectionItems, the AssetInfoPlaylist (aiList) is stored in .Tag2
-                    var values = frame.Tag2;
-                    if (values is List<AssetInfo> list)
+                    if (frame.Tag2 is List<AssetInfo> list)
                     {
                         if (list != null)
                         {
@@ -350,20 +345,19 @@ namespace CylaRen.Views
                             {
                                 // Indexes [0] without checking the count, so an empty Tag2 list
                                 // throws here after nothing was pushed.
-                                AssetInfo ai1 = sortedPlayList[0];
-                                await AnalyticsAppTrackingAsync("OnTrainers_" + ai1.CategoryID + "_ChipMore", ai1.CategoryID, "Trainers", "TrainerChipMore", "Playlist", "Playlist", ai1.FilterTagID, GetCategoryNameEnglish(ai1.CategoryNameID));
+                                AssetInfo firstAsset = sortedPlayList[0];
+                                await AnalyticsAppTrackingAsync("OnTrainers_" + firstAsset.CategoryID + "_ChipMore", firstAsset.CategoryID, "Trainers", "TrainerChipMore", "Playlist", "Playlist", firstAsset.FilterTagID, GetCategoryNameEnglish(firstAsset.CategoryNameID));
                             }
                             else if (isTappedOn3DotsMoreChip)
                             {
-                                AssetInfo ai1 = sortedPlayList[0];
-                                await AnalyticsAppTrackingAsync("OnTrainers_" + ai1.CategoryID + "_Chip3DotsMore", ai1.CategoryID, "Trainers", "TrainerChip3DotsMore", "Playlist", "Playlist", ai1.FilterTagID, GetCategoryNameEnglish(ai1.CategoryNameID));
+                                AssetInfo firstAsset = sortedPlayList[0];
+                                await AnalyticsAppTrackingAsync("OnTrainers_" + firstAsset.CategoryID + "_Chip3DotsMore", firstAsset.CategoryID, "Trainers", "TrainerChip3DotsMore", "Playlist", "Playlist", firstAsset.FilterTagID, GetCategoryNameEnglish(firstAsset.CategoryNameID));
                             }
                         }
                     }
                     else
                     {
-                        var values1 = frame.Tag;
-                        if (values1 is AssetInfo ai)
+                        if (frame.Tag is AssetInfo ai)
                         {
                             if (ai != null)
                             {
@@ -448,7 +442,7 @@ namespace CylaRen.Views
         /// </summary>
         private SfBorder BuildHeaderImagePanel(TrainerInfo trainerInfo)
         {
-            double margin_FluidWorkout = HoldMe.At.ScreenHeight / 4;
+            double headerHeight = HoldMe.At.ScreenHeight / 4;
             double marginTopSectionTitle = 35;
             string title = this._isShowVirtualCoachBio ? AppResources.TrainerVirtualCoaches : AppResources.TrainersEducators;
             Label labelSection = new Label()
@@ -461,17 +455,16 @@ namespace CylaRen.Views
                 LineBreakMode = LineBreakMode.WordWrap
             };
 
-            SfBorder sfHeader = new SfBorder()
+            return new SfBorder()
             {
                 Content = labelSection,
-                HeightRequest = margin_FluidWorkout,
+                HeightRequest = headerHeight,
                 WidthRequest = HoldMe.At.ScreenWidth,
                 BorderWidth = 0,
                 BorderColor = Color.Transparent,
                 BackgroundColor = Color.Transparent,
                 Margin = HoldMe.At.Margin_CardViewControl
             };
-            return sfHeader;
         }
 
         /// <summary>
@@ -487,9 +480,9 @@ namespace CylaRen.Views
             // sit in the middle third whatever the width value is.
             double singleColumnWidth = (HoldMe.At.ScreenWidth - 20) / 3;
             ColumnDefinitionCollection columns = new ColumnDefinitionCollection();
-            columns.Add(new ColumnDefinition { Width = new GridLength((double)singleColumnWidth, GridUnitType.Star) });
-            columns.Add(new ColumnDefinition { Width = new GridLength((double)singleColumnWidth, GridUnitType.Star) });
-            columns.Add(new ColumnDefinition { Width = new GridLength((double)singleColumnWidth, GridUnitType.Star) });
+            columns.Add(new ColumnDefinition { Width = new GridLength(singleColumnWidth, GridUnitType.Star) });
+            columns.Add(new ColumnDefinition { Width = new GridLength(singleColumnWidth, GridUnitType.Star) });
+            columns.Add(new ColumnDefinition { Width = new GridLength(singleColumnWidth, GridUnitType.Star) });
             Grid gridSocialIcons = new Grid
             {
                 ColumnSpacing = 0,
@@ -511,7 +504,7 @@ namespace CylaRen.Views
             _imageLike.GestureRecognizers.Add(tapSocial);
             _imageUnLike.GestureRecognizers.Add(tapSocial);
 
-            SfBorder sfSocial = new SfBorder()
+            return new SfBorder()
             {
                 Content = gridSocialIcons,
                 HeightRequest = 50,
@@ -520,7 +513,6 @@ namespace CylaRen.Views
                 BackgroundColor = Constants.AppColorPrimary,
                 VerticalOptions = LayoutOptions.End
             };
-            return sfSocial;
         }
 
         #endregion header and social sections
@@ -775,7 +767,7 @@ namespace CylaRen.Views
                         }
 
                         this._stackContentTrainer.Children.Clear();
-                        ScrollView scrollViewHomeUser = new ScrollView()
+                        ScrollView scrollViewTrainer = new ScrollView()
                         {
                             Margin = 0,
                             Orientation = ScrollOrientation.Horizontal,
@@ -795,7 +787,7 @@ namespace CylaRen.Views
                         if ((distinctList[0].Sequence > 0) && (distinctList[0].Sequence < 100))
                         {
                             // DO PE5, SEQUENCED chips FIRST, for HomeUser, Coach & Trainer, TVP chips
-                            var chipCount = await BuildSequencedChips(distinctList, _stackContentTrainer);
+                            await BuildSequencedChips(distinctList, _stackContentTrainer);
                         }
                         // More than 10 distinct assets add an ellipsis and a MORE chip that opens
                         // the whole distinct list. aiListToBuild is empty here and serves only as
@@ -821,16 +813,16 @@ namespace CylaRen.Views
                         // Place title and playlist icon on same line, wt IconPlaylist aligned to the
                         // right of the screen
                         ColumnDefinitionCollection columns = new ColumnDefinitionCollection();
-                        columns.Add(new ColumnDefinition { Width = new GridLength((double)8, GridUnitType.Star) });
-                        columns.Add(new ColumnDefinition { Width = new GridLength((double)2, GridUnitType.Star) });
-                        Grid gridHomeUserTitle = new Grid
+                        columns.Add(new ColumnDefinition { Width = new GridLength(8, GridUnitType.Star) });
+                        columns.Add(new ColumnDefinition { Width = new GridLength(2, GridUnitType.Star) });
+                        Grid gridSectionTitle = new Grid
                         {
                             ColumnSpacing = 0,
                             ColumnDefinitions = columns
                         };
 
-                        gridHomeUserTitle.Children.Add(MakeLabel(sectionTitle), 0, 0);
-                        gridHomeUserTitle.Children.Add(mainPlaylistIcon, 1, 0);
+                        gridSectionTitle.Children.Add(MakeLabel(sectionTitle), 0, 0);
+                        gridSectionTitle.Children.Add(mainPlaylistIcon, 1, 0);
 
                         RowDefinitionCollection rows = new RowDefinitionCollection()
                             {
@@ -844,8 +836,8 @@ namespace CylaRen.Views
                             RowDefinitions = rows
                         };
 
-                        gridContentMain.Children.Add(gridHomeUserTitle, 0, 0);
-                        gridContentMain.Children.Add(scrollViewHomeUser,0, 1);
+                        gridContentMain.Children.Add(gridSectionTitle, 0, 0);
+                        gridContentMain.Children.Add(scrollViewTrainer,0, 1);
 
                         frameParent = MakeFrame();
                         frameParent.Margin = new Thickness(-2, 10, 0, 0);
@@ -873,7 +865,7 @@ namespace CylaRen.Views
                 List<AssetInfo> aiListToBuild = new List<AssetInfo>();
                 List<AssetInfo> listCatNameID = null;
                 PlaylistHeaderInfo playlistHeaderInfo = null;
-                CategoryNameIDInfo ci = null;
+                CategoryNameIDInfo categoryNameIDInfo = null;
 
                 for (int i = 1; i <= this._maxInitialChips; i++)
                 {
@@ -886,15 +878,15 @@ namespace CylaRen.Views
                         if (listCatNameID.Count > 0)
                         {
                             playlistHeaderInfo = null;
-                            ci = await AppDB.Instance.GetCategoryNameIDInfoAsync(listCatNameID[0].CategoryNameID);
+                            categoryNameIDInfo = await AppDB.Instance.GetCategoryNameIDInfoAsync(listCatNameID[0].CategoryNameID);
                             // An inactive or missing category falls back to individual chips;
                             // these add several frames but are counted as one.
-                            if ((ci != null) && (ci.IsActive))
+                            if ((categoryNameIDInfo != null) && (categoryNameIDInfo.IsActive))
                             {
                                 ai = new AssetInfo()
                                 {
-                                    Title = ci.CategoryName,
-                                    Description = ci.PlaylistDescription,
+                                    Title = categoryNameIDInfo.CategoryName,
+                                    Description = categoryNameIDInfo.PlaylistDescription,
                                     ImageName = listCatNameID[0].ImageName,
                                     ImageUrl = listCatNameID[0].ImageUrl,
                                     XImageUrl = listCatNameID[0].XImageUrl,
@@ -902,8 +894,8 @@ namespace CylaRen.Views
 
                                 playlistHeaderInfo = new PlaylistHeaderInfo()
                                 {
-                                    Title = ci.CategoryName,
-                                    PlaylistDescription = ci.PlaylistDescription
+                                    Title = categoryNameIDInfo.CategoryName,
+                                    PlaylistDescription = categoryNameIDInfo.PlaylistDescription
                                 };
                                 chipCount++;
                                 aiListToBuild.Add(ai);
@@ -936,7 +928,7 @@ namespace CylaRen.Views
                                 // The fill-in takes assets in list order, so sequences 11 to 98
                                 // and 99 qualify, while values of 10 or less were already used
                                 // above.
-                                if ((c.Sequence > 10) || (c.Sequence == 99))
+                                if ((c.Sequence > _maxInitialChips) || (c.Sequence == 99))
                                 {
                                     aiListToBuild.Add(c);
                                     chipCount++;
@@ -1026,8 +1018,7 @@ namespace CylaRen.Views
                     ellipsisColor = "black";
                 }
 
-                StackLayout stackLayoutEllipsis = BuildEllipsis(ellipsisColor);
-                stackLayout.Children.Add(stackLayoutEllipsis);
+                stackLayout.Children.Add(BuildEllipsis(ellipsisColor));
 
                 List<AssetInfo> listMore = new List<AssetInfo>() { ai };
                 BuildChips(listMore, stackLayout, distinctList, playlistHeaderInfo);
@@ -1047,18 +1038,18 @@ namespace CylaRen.Views
             ImageEx imgDot2 = new ImageEx();
             ImageEx imgDot3 = new ImageEx();
 
-            string imageName = "CylaRen.Images.";
+            string resourcePrefix = "CylaRen.Images.";
             if (Util.IsSameStringIgnoreCase(ellipsisColor, "white"))
             {
-                imgDot1.Source = ImageSource.FromResource(imageName + "dotwhite_24dp.png");
-                imgDot2.Source = ImageSource.FromResource(imageName + "dotwhite_24dp.png");
-                imgDot3.Source = ImageSource.FromResource(imageName + "dotwhite_24dp.png");
+                imgDot1.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png");
+                imgDot2.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png");
+                imgDot3.Source = ImageSource.FromResource(resourcePrefix + "dotwhite_24dp.png");
             }
             else if (Util.IsSameStringIgnoreCase(ellipsisColor, "black"))
             {
-                imgDot1.Source = ImageSource.FromResource(imageName + "dotblack_24dp.png");
-                imgDot2.Source = ImageSource.FromResource(imageName + "dotblack_24dp.png");
-                imgDot3.Source = ImageSource.FromResource(imageName + "dotblack_24dp.png");
+                imgDot1.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png");
+                imgDot2.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png");
+                imgDot3.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png");
             }
 
             StackLayout stackLayout = new StackLayout()
@@ -1089,12 +1080,11 @@ namespace CylaRen.Views
                 switch (task)
                 {
                     case "_ShareInstr_":
-                        var st = new ShareTextRequest()
+                        await Share.RequestAsync(new ShareTextRequest()
                         {
                             Uri = trainerInfo.Bio,
                             Title = "Trainer " + trainerInfo.Name
-                        };
-                        await Share.RequestAsync(st);
+                        });
                         await AnalyticsAppTrackingAsync("OnTrainerBio_Share", "Trainers", "TrainerBio", "TrainerBioShareIcon", "Share", "Share", trainerInfo.ID, trainerInfo.Name);
                         break;
                     case "_LikeInstr_":
@@ -1119,12 +1109,11 @@ namespace CylaRen.Views
             bool isDone = false;
             if (trainerInfo != null)
             {
-                string trainerID = trainerInfo.ID;
                 UserTrainerInfo uiInfo = new UserTrainerInfo()
                 {
                     UserEmail = LocalPref.GetUserID(),
                     LikeTrainer = likeTrainer,
-                    TrainerID = trainerID,
+                    TrainerID = trainerInfo.ID,
                     TrainerName = trainerInfo.Name
                 };
                 // The local cache is updated only after the server confirms the change.
