@@ -320,7 +320,7 @@ namespace CylaRen.Views
 		async void OnTrainerImageGestureReconizer_Tapped(object sender, System.EventArgs e)
 		{
 			CircularViewImage cvi = sender as CircularViewImage;
-			if (cvi != null && cvi != null)
+			if (cvi != null)
 			{
 				string trainerID = cvi.Tag as string;
 
@@ -371,7 +371,7 @@ namespace CylaRen.Views
 		async void OnSocialImageGestureReconizer_Tapped(object sender, System.EventArgs e)
 		{
 			ImageEx imageEx = sender as ImageEx;
-			if (imageEx != null && imageEx != null)
+			if (imageEx != null)
 			{
 				AssetInfo ai = imageEx.Tag as AssetInfo;
 				await DoWhatOnSocialImage(imageEx.TagString, ai);
@@ -381,11 +381,10 @@ namespace CylaRen.Views
 		async void OnStartButton_Clicked(object sender, EventArgs e)
 		{
 			CardViewButton cardViewButton = sender as CardViewButton;
-			if (cardViewButton != null && cardViewButton != null)
+			if (cardViewButton != null)
 			{
-				object tag = cardViewButton.Tag;
-				AssetInfo ai = tag as AssetInfo;
-				if (ai != null && ai != null)
+				AssetInfo ai = cardViewButton.Tag as AssetInfo;
+				if (ai != null)
 				{
 					FormsVideoLibrary.UriVideoSource source = new FormsVideoLibrary.UriVideoSource { Uri = ai.VideoUrl };
 
@@ -416,11 +415,10 @@ namespace CylaRen.Views
 				}
 				else
 				{
-					tag = cardViewButton.Tag;
-					List<AssetInfo> aiList = tag as List<AssetInfo>;
+					List<AssetInfo> aiList = cardViewButton.Tag as List<AssetInfo>;
 					// Count > 1 matches the _hasPlaylist rule and also makes the aiList[0] reads
 					// below valid.
-					if (aiList != null && aiList != null && aiList.Count > 1)
+					if (aiList != null && aiList.Count > 1)
 					{
 						// The playlist page always receives "Plate" here, whatever the current
 						// product.
@@ -558,14 +556,14 @@ namespace CylaRen.Views
 								if (Util.NotEmptyNotNA(ai.VideoUrl) || Util.NotEmptyNotNA(ai.VideoID))
 								{
 									// The shared link is DownloadUrl, not VideoUrl.
-									var orderRequest = new ShareTextRequest
+									var shareTextRequest = new ShareTextRequest
 									{
 										Subject = ai.Title,
 										Title = ai.Title,
 										Text = ai.Title,
 										Uri = ai.DownloadUrl
 									};
-									await Xamarin.Essentials.Share.RequestAsync(orderRequest);
+									await Xamarin.Essentials.Share.RequestAsync(shareTextRequest);
 
 									if (IsProductREV)
 									{

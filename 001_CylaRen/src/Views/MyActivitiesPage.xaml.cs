@@ -69,15 +69,14 @@ namespace CylaRen.Views
 
         async void OnChipGestureReconizer_Tapped(object sender, EventArgs e)
         {
-            CardViewFrame cardViewChip = sender as CardViewFrame;
-            if (cardViewChip != null && cardViewChip != null)
+            CardViewFrame cardViewFrame = sender as CardViewFrame;
+            if (cardViewFrame != null)
             {
-                var tag2 = cardViewChip.Tag2;
-                List<AssetInfo> aiPlaylist = tag2 as List<AssetInfo>;
-                if (aiPlaylist != null && aiPlaylist != null)
+                List<AssetInfo> aiPlaylist = cardViewFrame.Tag2 as List<AssetInfo>;
+                if (aiPlaylist != null)
                 {
                     bool isTappedOn3DotsMoreChip = false;
-                    var aiInsideTag = cardViewChip.Tag as AssetInfo;
+                    var aiInsideTag = cardViewFrame.Tag as AssetInfo;
                     if (aiInsideTag != null)
                     {
                         // The MORE... chip is recognised only by its title text, compared without
@@ -92,12 +91,12 @@ namespace CylaRen.Views
                     {
                         using (UserDialogs.Instance.Loading(""))
                         {
-                            await NavigateToPlaylistOrDetailsPage(aiPlaylist, cardViewChip.Tag3 as PlaylistHeaderInfo);
+                            await NavigateToPlaylistOrDetailsPage(aiPlaylist, cardViewFrame.Tag3 as PlaylistHeaderInfo);
                         }
                     }
                     else
                     {
-                        await NavigateToPlaylistOrDetailsPage(aiPlaylist, cardViewChip.Tag3 as PlaylistHeaderInfo);
+                        await NavigateToPlaylistOrDetailsPage(aiPlaylist, cardViewFrame.Tag3 as PlaylistHeaderInfo);
                     }
 
                     // The playlist here is non-empty in practice, because BuildChips only sets
@@ -105,24 +104,23 @@ namespace CylaRen.Views
                     // the [0] index.
                     if (!isTappedOn3DotsMoreChip)
                     {
-                        AssetInfo aiFrist = aiPlaylist[0];
-                        await AnalyticsAppTrackingAsync("OnMyActivities_" + aiFrist.CategoryID + "_ChipMore", aiFrist.CategoryID, "MyActivities", "MyActivitiesChipMore",
-                            "Playlist", "Playlist", aiFrist.FilterTagID, GetCategoryNameEnglish(aiFrist.CategoryNameID));
+                        AssetInfo firstAsset = aiPlaylist[0];
+                        await AnalyticsAppTrackingAsync("OnMyActivities_" + firstAsset.CategoryID + "_ChipMore", firstAsset.CategoryID, "MyActivities", "MyActivitiesChipMore",
+                            "Playlist", "Playlist", firstAsset.FilterTagID, GetCategoryNameEnglish(firstAsset.CategoryNameID));
                     }
                     else if (isTappedOn3DotsMoreChip)
                     {
-                        AssetInfo aiFrist = aiPlaylist[0];
-                        await AnalyticsAppTrackingAsync("OnMyActivities_" + aiFrist.CategoryID + "_Chip3DotsMore", aiFrist.CategoryID, "MyActivities", "MyActivitiesChip3DotsMore", 
-                            "Playlist", "Playlist", aiFrist.FilterTagID, GetCategoryNameEnglish(aiFrist.CategoryNameID));
+                        AssetInfo firstAsset = aiPlaylist[0];
+                        await AnalyticsAppTrackingAsync("OnMyActivities_" + firstAsset.CategoryID + "_Chip3DotsMore", firstAsset.CategoryID, "MyActivities", "MyActivitiesChip3DotsMore", 
+                            "Playlist", "Playlist", firstAsset.FilterTagID, GetCategoryNameEnglish(firstAsset.CategoryNameID));
                     }
                 }
                 else
                 {
                     // Chips without a playlist carry their AssetInfo in Tag. A tap opens details
                     // only if the video URL passes Util.NotEmptyNotNA.
-                    tag2 = cardViewChip.Tag;
-                    var assetInfo = tag2 as AssetInfo;
-                    if (assetInfo != null && assetInfo != null)
+                    var assetInfo = cardViewFrame.Tag as AssetInfo;
+                    if (assetInfo != null)
                     {
                         if (Util.NotEmptyNotNA(assetInfo.VideoUrl))
                         {
@@ -138,11 +136,10 @@ namespace CylaRen.Views
         async void OnChipPlayButton_Clicked(object sender, EventArgs e)
         {
             ActionButtonIconCircular actionButton = sender as ActionButtonIconCircular;
-            if (actionButton != null && actionButton != null)
+            if (actionButton != null)
             {
-                var tag = actionButton.Tag;
-                var assetInfo = tag as AssetInfo;
-                if (assetInfo != null && assetInfo != null)
+                var assetInfo = actionButton.Tag as AssetInfo;
+                if (assetInfo != null)
                 {
                     // This source object is built but never used. PlayVideoBase receives the
                     // AssetInfo directly.
@@ -162,9 +159,8 @@ namespace CylaRen.Views
             ImageEx sectionPlaylistImage = sender as ImageEx;
             if (sectionPlaylistImage != null)
             {
-                var tag2 = sectionPlaylistImage.Tag2;
-                List<AssetInfo> filteredList = tag2 as List<AssetInfo>;
-                if (filteredList != null && filteredList != null)
+                List<AssetInfo> filteredList = sectionPlaylistImage.Tag2 as List<AssetInfo>;
+                if (filteredList != null)
                 {
                     // Same 30-item threshold as the chip tap for showing the loading dialog during
                     // navigation.
@@ -181,10 +177,9 @@ namespace CylaRen.Views
                     }
 
                     // Tag2 is always a non-empty aiListResult, so index 0 exists.
-                    AssetInfo aiFrist = filteredList[0];
-                    string nameEnglish = GetCategoryNameEnglish(aiFrist.CategoryNameID);
-                    await AnalyticsAppTrackingAsync("OnMyActivities_" + aiFrist.CategoryID + "_PlaylistIcon", aiFrist.CategoryID, "MyActivities", "MyActivitiesPlaylistIcon",
-                        "Playlist", "Playlist", aiFrist.FilterTagID, nameEnglish);
+                    AssetInfo firstAsset = filteredList[0];
+                    await AnalyticsAppTrackingAsync("OnMyActivities_" + firstAsset.CategoryID + "_PlaylistIcon", firstAsset.CategoryID, "MyActivities", "MyActivitiesPlaylistIcon",
+                        "Playlist", "Playlist", firstAsset.FilterTagID, GetCategoryNameEnglish(firstAsset.CategoryNameID));
                 }
             }
         }
@@ -296,8 +291,7 @@ namespace CylaRen.Views
                 {
                     ellipsisColor = "black";
                 }
-                var stackLayoutEllipsis = BuildEllipsis(ellipsisColor);
-                stackLayout.Children.Add(stackLayoutEllipsis);
+                stackLayout.Children.Add(BuildEllipsis(ellipsisColor));
 
 
                 // This empties the caller's list so the same list can carry only the MORE... asset
@@ -331,11 +325,9 @@ namespace CylaRen.Views
                 image3rdDot.Source = ImageSource.FromResource(resourcePrefix + "dotblack_24dp.png");
             }
 
-            var stackLayout = new StackLayout { Orientation = StackOrientation.Horizontal, 
+            return new StackLayout { Orientation = StackOrientation.Horizontal, 
                 VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center, 
                 Children = { image1stDot, image2ndDot, image3rdDot } };
-
-            return stackLayout;
         }
 
         void BuildChips(List<AssetInfo> aiList, StackLayout stackContent, List<AssetInfo> assetInfoPlaylist = null, PlaylistHeaderInfo playlistHeaderInfo = null)
@@ -445,14 +437,12 @@ namespace CylaRen.Views
                 {
                     videoIDsThisWeek = new List<string>();
 
-                    foreach (var dict in snapshotDict)
+                    foreach (var snapshot in snapshotDict)
                     {
-                        var dictValue = dict.Value;
-
                         // IDs are deduplicated across all snapshot entries, so a class done on
                         // several days appears once, in first-seen order. A null VideoIDs in any
                         // entry throws here.
-                        foreach (var videoID in dictValue.VideoIDs)
+                        foreach (var videoID in snapshot.Value.VideoIDs)
                         {
                             if (!videoIDsThisWeek.Contains(videoID))
                             {
@@ -539,7 +529,7 @@ namespace CylaRen.Views
                         gridInner.Children.Add(gridThisWeek, 0, 0);
 
 
-                        ScrollView scrollViewPlaylistIconsThisWeek = null;
+                        ScrollView scrollViewFilterChipsThisWeek = null;
                         bool bBuildFilterChips = false;
                         var chipGroupThisWeekClasses = new SfChipGroup
                         {
@@ -551,16 +541,16 @@ namespace CylaRen.Views
                         var grid = new Grid();
                         grid.Children.Add(chipGroupThisWeekClasses);
 
-                        List<FilterTagInfo> lOF = null;
-                        // lOF is always null, so filter chips are never built and the single-row
+                        List<FilterTagInfo> filterTagList = null;
+                        // filterTagList is always null, so filter chips are never built and the single-row
                         // layout branch below is always taken.
-                        if (lOF != null && lOF.Count > 1) // 0 is the header
+                        if (filterTagList != null && filterTagList.Count > 1) // 0 is the header
                         {
                             bBuildFilterChips = true;
 
-                            foreach (var filter in lOF)
+                            foreach (var filter in filterTagList)
                             {
-                                var chipPlaylistIcons = new FilterChip(filter.Name)
+                                var filterChip = new FilterChip(filter.Name)
                                 {
                                     ID = filter.FilterTagID,
                                     FontSize = _filterChipFontSize,
@@ -572,15 +562,15 @@ namespace CylaRen.Views
                                 };
                                 if (filter.Sequence == 0)
                                 {
-                                    chipPlaylistIcons.NameEnglish = "All";
+                                    filterChip.NameEnglish = "All";
                                 }
 
-                                chipPlaylistIcons.Clicked += OnThisWeekClassesChipFilteredTag_Clicked;
-                                chipGroupThisWeekClasses.Items.Add(chipPlaylistIcons);
+                                filterChip.Clicked += OnThisWeekClassesChipFilteredTag_Clicked;
+                                chipGroupThisWeekClasses.Items.Add(filterChip);
                             }
                         }
 
-                        scrollViewPlaylistIconsThisWeek = new ScrollView
+                        scrollViewFilterChipsThisWeek = new ScrollView
                         {
                             Content = grid,
                             Orientation = ScrollOrientation.Horizontal,
@@ -595,7 +585,7 @@ namespace CylaRen.Views
                             gridInner.RowDefinitions.Add(new RowDefinition { Height = new GridLength(20, GridUnitType.Star) }); // to make a gap between Header and chips
                             gridInner.RowDefinitions.Add(new RowDefinition { Height = new GridLength(68, GridUnitType.Star) });
 
-                            gridInner.Children.Add(scrollViewPlaylistIconsThisWeek, 0, 1);
+                            gridInner.Children.Add(scrollViewFilterChipsThisWeek, 0, 1);
                             gridInner.Children.Add(scrollViewThisWeekClasses, 0, 2);
                         }
                         else
@@ -682,13 +672,11 @@ namespace CylaRen.Views
                 {
                     videoIDsLastWeek = new List<string>();
 
-                    foreach (var dict in snapshotDict)
+                    foreach (var snapshot in snapshotDict)
                     {
-                        var dictValue = dict.Value;
-
                         // Same deduplication as the this-week section, over the previous week's
                         // snapshot.
-                        foreach (var videoID in dictValue.VideoIDs)
+                        foreach (var videoID in snapshot.Value.VideoIDs)
                         {
                             if (!videoIDsLastWeek.Contains(videoID))
                             {
@@ -771,7 +759,7 @@ namespace CylaRen.Views
                         gridInner.Children.Add(gridLastWeek, 0, 0);
 
 
-                        ScrollView scrollViewPlaylistIconsLastWeek = null;
+                        ScrollView scrollViewFilterChipsLastWeek = null;
                         bool bBuildFilterChips = false;
                         var chipGroupLastWeekClasses = new SfChipGroup
                         {
@@ -783,16 +771,16 @@ namespace CylaRen.Views
                         var grid = new Grid();
                         grid.Children.Add(chipGroupLastWeekClasses);
 
-                        List<FilterTagInfo> lOF = null;
-                        // Same as the this-week section: lOF is null, so bBuildFilterChips stays
+                        List<FilterTagInfo> filterTagList = null;
+                        // Same as the this-week section: filterTagList is null, so bBuildFilterChips stays
                         // false.
-                        if (lOF != null && lOF.Count > 1) // 0 is the header
+                        if (filterTagList != null && filterTagList.Count > 1) // 0 is the header
                         {
                             bBuildFilterChips = true;
 
-                            foreach (var filter in lOF)
+                            foreach (var filter in filterTagList)
                             {
-                                var chipPlaylistIcons = new FilterChip(filter.Name)
+                                var filterChip = new FilterChip(filter.Name)
                                 {
                                     ID = filter.FilterTagID,
                                     FontSize = _filterChipFontSize,
@@ -804,15 +792,15 @@ namespace CylaRen.Views
                                 };
                                 if (filter.Sequence == 0)
                                 {
-                                    chipPlaylistIcons.NameEnglish = "All";
+                                    filterChip.NameEnglish = "All";
                                 }
 
-                                chipPlaylistIcons.Clicked += OnLastWeekClassesChipFilteredTag_Clicked;
-                                chipGroupLastWeekClasses.Items.Add(chipPlaylistIcons);
+                                filterChip.Clicked += OnLastWeekClassesChipFilteredTag_Clicked;
+                                chipGroupLastWeekClasses.Items.Add(filterChip);
                             }
                         }
 
-                        scrollViewPlaylistIconsLastWeek = new ScrollView
+                        scrollViewFilterChipsLastWeek = new ScrollView
                         {
                             Content = grid,
                             Orientation = ScrollOrientation.Horizontal,
@@ -824,7 +812,7 @@ namespace CylaRen.Views
                             gridInner.RowDefinitions.Add(new RowDefinition { Height = new GridLength(20, GridUnitType.Star) }); // to make a gap between Header and chips
                             gridInner.RowDefinitions.Add(new RowDefinition { Height = new GridLength(68, GridUnitType.Star) });
 
-                            gridInner.Children.Add(scrollViewPlaylistIconsLastWeek, 0, 1);
+                            gridInner.Children.Add(scrollViewFilterChipsLastWeek, 0, 1);
                             gridInner.Children.Add(scrollViewLastWeekClasses, 0, 2);
                         }
                         else

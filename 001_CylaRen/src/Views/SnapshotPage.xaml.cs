@@ -29,8 +29,8 @@ namespace CylaRen.Views
         List<AssetInfo> _popularClassesDistinctAssetInfoList;
         SfChart _chartSnapshot;
         Label _labelThisOrLastWeek;
-        Label _lableThisWeekViewCount;
-        Label _lableThisWeekViewDuration;
+        Label _labelWeekViewCount;
+        Label _labelWeekViewDuration;
 
         private readonly int _maxInitialChips = 10;
 
@@ -121,8 +121,7 @@ namespace CylaRen.Views
                     // Tag2 on a chip frame holds a playlist only for chips built with an
                     // assetInfoPlaylist. Otherwise Tag holds the single AssetInfo, and the tap
                     // opens its details page.
-                    object _t = cf.Tag2;
-                    if (_t is List<AssetInfo> cardViewPlaylist)
+                    if (cf.Tag2 is List<AssetInfo> cardViewPlaylist)
                     {
                         if (cardViewPlaylist != null)
                         {
@@ -155,20 +154,19 @@ namespace CylaRen.Views
                             // after navigation has already happened.
                             if (!isTappedOn3DotsMoreChip)
                             {
-                                var ai_ = cardViewPlaylist[0];
-                                await AnalyticsAppTrackingAsync("OnMe_" + ai_.CategoryID + "_ChipMore", ai_.CategoryID, "Me", "MeChipMore", "Playlist", "Playlist", ai_.FilterTagID, GetCategoryNameEnglish(ai_.CategoryNameID));
+                                var firstAsset = cardViewPlaylist[0];
+                                await AnalyticsAppTrackingAsync("OnMe_" + firstAsset.CategoryID + "_ChipMore", firstAsset.CategoryID, "Me", "MeChipMore", "Playlist", "Playlist", firstAsset.FilterTagID, GetCategoryNameEnglish(firstAsset.CategoryNameID));
                             }
                             else if (isTappedOn3DotsMoreChip)
                             {
-                                var ai_ = cardViewPlaylist[0];
-                                await AnalyticsAppTrackingAsync("OnMe_" + ai_.CategoryID + "_Chip3DotsMore", ai_.CategoryID, "Me", "MeChip3DotsMore", "Playlist", "Playlist", ai_.FilterTagID, GetCategoryNameEnglish(ai_.CategoryNameID));
+                                var firstAsset = cardViewPlaylist[0];
+                                await AnalyticsAppTrackingAsync("OnMe_" + firstAsset.CategoryID + "_Chip3DotsMore", firstAsset.CategoryID, "Me", "MeChip3DotsMore", "Playlist", "Playlist", firstAsset.FilterTagID, GetCategoryNameEnglish(firstAsset.CategoryNameID));
                             }
                         }
                     }
                     else
                     {
-                        _t = cf.Tag;
-                        if (_t is AssetInfo assetInfo)
+                        if (cf.Tag is AssetInfo assetInfo)
                         {
                             if (assetInfo != null)
                             {
@@ -193,8 +191,7 @@ namespace CylaRen.Views
             {
                 if (btn != null)
                 {
-                    object _t = btn.Tag;
-                    if (_t is AssetInfo assetInfo)
+                    if (btn.Tag is AssetInfo assetInfo)
                     {
                         // Placeholder chips have no usable VideoUrl, so the play button does
                         // nothing for them.
@@ -218,8 +215,7 @@ namespace CylaRen.Views
             {
                 if (im != null)
                 {
-                    object _t = im.Tag2;
-                    if (_t is List<AssetInfo> filteredList)
+                    if (im.Tag2 is List<AssetInfo> filteredList)
                     {
                         if (filteredList != null)
                         {
@@ -238,8 +234,7 @@ namespace CylaRen.Views
                             // This reads the first element, so the tagged list is assumed to be
                             // non-empty. The filter path can store an empty list in Tag2.
                             AssetInfo ai = filteredList[0];
-                            string cname = GetCategoryNameEnglish(ai.CategoryNameID);
-                            await AnalyticsAppTrackingAsync("OnMe_" + ai.CategoryID + "_PlaylistIcon", ai.CategoryID, "Me", "MePlaylistIcon", "Playlist", "Playlist", ai.FilterTagID, cname);
+                            await AnalyticsAppTrackingAsync("OnMe_" + ai.CategoryID + "_PlaylistIcon", ai.CategoryID, "Me", "MePlaylistIcon", "Playlist", "Playlist", ai.FilterTagID, GetCategoryNameEnglish(ai.CategoryNameID));
                         }
                     }
                 }
@@ -383,7 +378,7 @@ namespace CylaRen.Views
 
         CustomShadowFrame MakeFrame()
         {
-            var vd = new CustomShadowFrame
+            return new CustomShadowFrame
             {
                 CornerRadius = 0,
                 Padding = new Thickness(0, 5, 0, 0),
@@ -393,13 +388,11 @@ namespace CylaRen.Views
                 BorderColor = Color.Transparent,
                 BackgroundColor = Color.White
             };
-
-            return vd;
         }
 
         Label MakeLabel(string title)
         {
-            var vd = new Label
+            return new Label
             {
                 Text = title,
                 FontSize = 20,
@@ -407,8 +400,6 @@ namespace CylaRen.Views
                 FontAttributes = FontAttributes.Bold,
                 Margin = new Thickness(10, 0, 0, 0)
             };
-
-            return vd;
         }
 
         Label MakeLabel2(string title)
@@ -416,7 +407,7 @@ namespace CylaRen.Views
             if (Util.EmptyOrNA(title))
                 title = "--";
 
-            var vd = new Label
+            return new Label
             {
                 Text = title,
                 FontSize = 16,
@@ -426,21 +417,17 @@ namespace CylaRen.Views
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center
             };
-
-            return vd;
         }
 
         ImageEx MakeImage(string imageName)
         {
-            var vd = new ImageEx(imageName)
+            return new ImageEx(imageName)
             {
                 Aspect = Aspect.AspectFit,
                 Margin = new Thickness(0, 0, 10, 0),
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center
             };
-
-            return vd;
         }
 
         /// <summary>
@@ -477,8 +464,7 @@ namespace CylaRen.Views
                     ellipsisColor = "black";
                 }
 
-                var seeAll = BuildEllipsis(ellipsisColor);
-                stackLayout.Children.Add(seeAll);
+                stackLayout.Children.Add(BuildEllipsis(ellipsisColor));
 
                 aiListToBuild.Clear();
                 aiListToBuild.Add(ai);
@@ -687,7 +673,7 @@ namespace CylaRen.Views
 
             // Star widths 1:5:1:3 give the back arrow, title, forward arrow and info icon 10%,
             // 50%, 10% and 30% of the row.
-            var _columnDefinitions = new ColumnDefinitionCollection
+            var titleColumnDefinitions = new ColumnDefinitionCollection
             {
                 new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
                 new ColumnDefinition { Width = new GridLength(5, GridUnitType.Star) },
@@ -695,7 +681,7 @@ namespace CylaRen.Views
                 new ColumnDefinition {Width = new GridLength(3, GridUnitType.Star) }
             };
 
-            var _rowDefinitions = new RowDefinitionCollection
+            var titleRowDefinitions = new RowDefinitionCollection
             {
                 new RowDefinition { Height = new GridLength(100, GridUnitType.Star) }
             };
@@ -703,8 +689,8 @@ namespace CylaRen.Views
             var gridTitle = new Grid
             {
                 Margin = 0,
-                RowDefinitions = _rowDefinitions,
-                ColumnDefinitions = _columnDefinitions,
+                RowDefinitions = titleRowDefinitions,
+                ColumnDefinitions = titleColumnDefinitions,
                 RowSpacing = 2
             };
 
@@ -715,12 +701,12 @@ namespace CylaRen.Views
             gridTitle.Children.Add(_forwardIcon, 2, 0);
             gridTitle.Children.Add(infoIcon, 3, 0);
 
-            var _colDef_ = new ColumnDefinitionCollection
+            var weekSummaryColumnDefinitions = new ColumnDefinitionCollection
             {
                 new ColumnDefinition { Width = new GridLength(10, GridUnitType.Star) }
             };
 
-            var _rowDef_ = new RowDefinitionCollection
+            var weekSummaryRowDefinitions = new RowDefinitionCollection
             {
                 new RowDefinition { Height = new GridLength(2, GridUnitType.Star) },
                 new RowDefinition { Height = new GridLength(2, GridUnitType.Star) },
@@ -733,19 +719,19 @@ namespace CylaRen.Views
             var gridWeekSummary = new Grid
             {
                 Margin = new Thickness(0, 5, 0, 5),
-                RowDefinitions = _rowDef_,
-                ColumnDefinitions = _colDef_,
+                RowDefinitions = weekSummaryRowDefinitions,
+                ColumnDefinitions = weekSummaryColumnDefinitions,
                 RowSpacing = 2
             };
 
             // The chart gets 75% of the width and the summary column gets 25%.
-            var _colDef2_ = new ColumnDefinitionCollection
+            var weeklySnapshotColumnDefinitions = new ColumnDefinitionCollection
             {
                 new ColumnDefinition { Width = new GridLength(75, GridUnitType.Star) },
                 new ColumnDefinition { Width = new GridLength(25, GridUnitType.Star) }
             };
 
-            var _rowDef2_ = new RowDefinitionCollection
+            var weeklySnapshotRowDefinitions = new RowDefinitionCollection
             {
                 new RowDefinition { Height = new GridLength(10, GridUnitType.Star) }
             };
@@ -753,8 +739,8 @@ namespace CylaRen.Views
             var gridWeeklySnapshot = new Grid
             {
                 Margin = new Thickness(0, 5, 0, 5),
-                RowDefinitions = _rowDef2_,
-                ColumnDefinitions = _colDef2_,
+                RowDefinitions = weeklySnapshotRowDefinitions,
+                ColumnDefinitions = weeklySnapshotColumnDefinitions,
                 RowSpacing = 1,
                 ColumnSpacing = 0
             };
@@ -800,20 +786,20 @@ namespace CylaRen.Views
             _labelThisOrLastWeek.TextColor = Constants.AppColorPrimary;
             _labelThisOrLastWeek.FontAttributes = FontAttributes.None;
 
-            _lableThisWeekViewCount = MakeLabel2(noActivities.ToString() + " " + CylaRen.Localize.AppResources.MeClasses);
-            _lableThisWeekViewDuration = MakeLabel2(minutes.ToString() + " " + CylaRen.Localize.AppResources.MeMinutes);
-            _lableThisWeekViewCount.TextColor = Color.DodgerBlue;
-            _lableThisWeekViewDuration.TextColor = Color.DodgerBlue;
+            _labelWeekViewCount = MakeLabel2(noActivities.ToString() + " " + CylaRen.Localize.AppResources.MeClasses);
+            _labelWeekViewDuration = MakeLabel2(minutes.ToString() + " " + CylaRen.Localize.AppResources.MeMinutes);
+            _labelWeekViewCount.TextColor = Color.DodgerBlue;
+            _labelWeekViewDuration.TextColor = Color.DodgerBlue;
             _labelThisOrLastWeek.FontSize = 14;
-            _lableThisWeekViewCount.FontSize = 14;
-            _lableThisWeekViewDuration.FontSize = 14;
+            _labelWeekViewCount.FontSize = 14;
+            _labelWeekViewDuration.FontSize = 14;
 
             gridWeekSummary.Children.Add(_labelThisOrLastWeek, 0, 0);
             gridWeekSummary.Children.Add(iconFitnessClasses, 0, 1);
-            gridWeekSummary.Children.Add(_lableThisWeekViewCount, 0, 2);
+            gridWeekSummary.Children.Add(_labelWeekViewCount, 0, 2);
             // Row 3 is left empty as a spacer between the class count and the time icon.
             gridWeekSummary.Children.Add(iconTime, 0, 4);
-            gridWeekSummary.Children.Add(_lableThisWeekViewDuration, 0, 5);
+            gridWeekSummary.Children.Add(_labelWeekViewDuration, 0, 5);
 
             gridWeeklySnapshot.Children.Add(gridWeekSummary, 1, 0);
             // BuildChart also overwrites the two summary labels from the same dictionary, so their
@@ -877,7 +863,7 @@ namespace CylaRen.Views
 
             _stackContentMyFavoriteClasses.Children.Clear();
 
-            var sv1 = new ScrollView
+            var svClassChips = new ScrollView
             {
                 Margin = 0,
                 Orientation = ScrollOrientation.Horizontal,
@@ -990,7 +976,7 @@ namespace CylaRen.Views
                 };
 
                 mainGrid.Children.Add(thisGrid, 0, 0);
-                mainGrid.Children.Add(sv1, 0, 1);
+                mainGrid.Children.Add(svClassChips, 0, 1);
 
                 var cardFrame = MakeFrame();
                 cardFrame.Margin = new Thickness(-10, -1, -10, 0);
@@ -1026,7 +1012,7 @@ namespace CylaRen.Views
 
             _stackContentPopularClasses.Children.Clear();
 
-            var sv1 = new ScrollView
+            var svClassChips = new ScrollView
             {
                 Margin = 0,
                 Orientation = ScrollOrientation.Horizontal,
@@ -1052,7 +1038,7 @@ namespace CylaRen.Views
 
                 var sl = new StackLayout() { Orientation = StackOrientation.Vertical };
                 sl.Children.Add(labelPopularClasses);
-                sl.Children.Add(sv1);
+                sl.Children.Add(svClassChips);
 
                 _stackLayoutPopularClasses.Children.Add(sl);
             }
@@ -1219,12 +1205,12 @@ namespace CylaRen.Views
                             rowDefinitions.Add(new RowDefinition { Height = new GridLength(20, GridUnitType.Star) });
                             rowDefinitions.Add(new RowDefinition { Height = new GridLength(68, GridUnitType.Star) });
                             mainGrid.Children.Add(svFilterChips, 0, 1);
-                            mainGrid.Children.Add(sv1, 0, 2);
+                            mainGrid.Children.Add(svClassChips, 0, 2);
                         }
                         else
                         {
                             rowDefinitions.Add(new RowDefinition { Height = new GridLength(40, GridUnitType.Star) });
-                            mainGrid.Children.Add(sv1, 0, 1);
+                            mainGrid.Children.Add(svClassChips, 0, 1);
                         }
 
                         var cardFrame = MakeFrame();
@@ -1415,8 +1401,8 @@ namespace CylaRen.Views
                     data.Add(sic);
                 }
 
-                _lableThisWeekViewCount.Text = viewCount.ToString() + " " + CylaRen.Localize.AppResources.MeClasses;
-                _lableThisWeekViewDuration.Text = Math.Round(viewDuration).ToString() + " " + CylaRen.Localize.AppResources.MeMinutes;
+                _labelWeekViewCount.Text = viewCount.ToString() + " " + CylaRen.Localize.AppResources.MeClasses;
+                _labelWeekViewDuration.Text = Math.Round(viewDuration).ToString() + " " + CylaRen.Localize.AppResources.MeMinutes;
             }
 
             return data;
