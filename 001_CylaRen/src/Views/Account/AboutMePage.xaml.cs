@@ -136,7 +136,7 @@ namespace CylaRen.Views.Account
 
         private Label MakeLabel(string title)
         {
-            var label = new Label()
+            return new Label()
             {
                 Text = title,
                 FontSize = 20,
@@ -145,8 +145,6 @@ namespace CylaRen.Views.Account
                 HorizontalOptions = LayoutOptions.StartAndExpand,
                 Margin = new Thickness(10, 10, 0, 0)
             };
-
-            return label;
         }
 
         private SfChip MakeChip(string chipText, string imageName = null)
@@ -204,7 +202,7 @@ namespace CylaRen.Views.Account
                 HorizontalOptions = LayoutOptions.Center,
             };
 
-            var chipGroup1 = new SfChipGroup()
+            var genderChipGroup = new SfChipGroup()
             {
                 Type = SfChipsType.Filter,
                 ChipLayout = stack,
@@ -212,10 +210,10 @@ namespace CylaRen.Views.Account
                 SelectedChipBackgroundColor = Constants.AppColorPrimary,
                 SelectedChipTextColor = Color.GhostWhite,
             };
-            chipGroup1.Items.Add(genderMale);
-            chipGroup1.Items.Add(genderFemale);
+            genderChipGroup.Items.Add(genderMale);
+            genderChipGroup.Items.Add(genderFemale);
 
-            _genderChipGroup = chipGroup1;
+            _genderChipGroup = genderChipGroup;
 
             // --
 
@@ -257,7 +255,7 @@ namespace CylaRen.Views.Account
             // The goal and favourite groups use the Action type, so the group does not track
             // selection. Each FilterChip's IsSelected flag is set by hand in
             // SelectChip/DeselectChip and read on save and validation.
-            var chipGroup2 = _goalsChipGroup = new SfChipGroup()
+            var goalsChipGroup = _goalsChipGroup = new SfChipGroup()
             {
                 Type = SfChipsType.Action,
                 Margin = 5,
@@ -276,22 +274,22 @@ namespace CylaRen.Views.Account
                     AlignItems = FlexAlignItems.Center
                 }
             };
-            chipGroup2.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalTone, _goalTone));
-            chipGroup2.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalBuildMuscle, _goalBuildMuscle));
-            chipGroup2.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalGetFit, _goalGetFit));
-            chipGroup2.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalLoseWeight, _goalLoseWeight));
-            chipGroup2.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalMobility, _goalMobility));
-            chipGroup2.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalWellBeing, _goalWellBeing));
-            chipGroup2.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalEducation, _goalEducation));
+            goalsChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalTone, _goalTone));
+            goalsChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalBuildMuscle, _goalBuildMuscle));
+            goalsChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalGetFit, _goalGetFit));
+            goalsChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalLoseWeight, _goalLoseWeight));
+            goalsChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalMobility, _goalMobility));
+            goalsChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalWellBeing, _goalWellBeing));
+            goalsChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeGoalEducation, _goalEducation));
 
-            var grid2 = new Grid();
-            grid2.Children.Add(chipGroup2);
+            var goalsGrid = new Grid();
+            goalsGrid.Children.Add(goalsChipGroup);
 
             // --
 
             var favTitle = MakeLabel(Localize.AppResources.FavoriteType);
 
-            var chipGroup3 = _favoriteChipGroup = new SfChipGroup()
+            var favoriteChipGroup = _favoriteChipGroup = new SfChipGroup()
             {
                 Type = SfChipsType.Action,
                 Margin = 5,
@@ -310,20 +308,20 @@ namespace CylaRen.Views.Account
                     AlignItems = FlexAlignItems.Center
                 }
             };
-            chipGroup3.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassStretch, _favoriteStretch));
-            chipGroup3.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassCardio, _favoriteCardio));
-            chipGroup3.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassStrength, _favoriteStrength));
-            chipGroup3.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassHIIT, _favoriteHIIT));
-            chipGroup3.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassToning, _favoriteToning));
-            chipGroup3.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassCore, _favoriteCore));
-            chipGroup3.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassYoga, _favoriteYoga));
-            chipGroup3.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassTotalBody, _favoriteTotalBody));
+            favoriteChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassStretch, _favoriteStretch));
+            favoriteChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassCardio, _favoriteCardio));
+            favoriteChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassStrength, _favoriteStrength));
+            favoriteChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassHIIT, _favoriteHIIT));
+            favoriteChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassToning, _favoriteToning));
+            favoriteChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassCore, _favoriteCore));
+            favoriteChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassYoga, _favoriteYoga));
+            favoriteChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassTotalBody, _favoriteTotalBody));
             // "Education" also appears as a goal key. The two lists live in separate groups and
             // are saved to separate fields, so the duplicate key does not collide.
-            chipGroup3.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassEducation, _favoriteEducation));
+            favoriteChipGroup.Items.Add(MakeFilterChip(Localize.AppResources.AboutMeFavClassEducation, _favoriteEducation));
 
-            var grid3 = new Grid();
-            grid3.Children.Add(chipGroup3);
+            var favoriteGrid = new Grid();
+            favoriteGrid.Children.Add(favoriteChipGroup);
 
             // --
 
@@ -335,15 +333,15 @@ namespace CylaRen.Views.Account
             buttonNext.VerticalOptions = LayoutOptions.EndAndExpand;
 
             mainStackContent.Children.Add(genderTitle);
-            mainStackContent.Children.Add(chipGroup1);
+            mainStackContent.Children.Add(genderChipGroup);
             mainStackContent.Children.Add(birthdayStack);
             mainStackContent.Children.Add(_datePicker);
 
             mainStackContent.Children.Add(goalTitle);
-            mainStackContent.Children.Add(chipGroup2);
+            mainStackContent.Children.Add(goalsChipGroup);
 
             mainStackContent.Children.Add(favTitle);
-            mainStackContent.Children.Add(chipGroup3);
+            mainStackContent.Children.Add(favoriteChipGroup);
         }
 
         /// <summary>
@@ -365,11 +363,11 @@ namespace CylaRen.Views.Account
                 // The picker's selected item is read as three strings in the order month, day,
                 // year. If it is not an ObservableCollection<object>, the stored birthday is left
                 // unchanged.
-                if (_datePicker.SelectedItem is ObservableCollection<object> dateStack)
+                if (_datePicker.SelectedItem is ObservableCollection<object> dateList)
                 {
-                    userinfo.BirthMonth = dateStack[0] as string;
-                    userinfo.BirthDate = dateStack[1] as string;
-                    userinfo.BirthYear = dateStack[2] as string;
+                    userinfo.BirthMonth = dateList[0] as string;
+                    userinfo.BirthDate = dateList[1] as string;
+                    userinfo.BirthYear = dateList[2] as string;
                 }
 
                 if (_goalsChipGroup != null)

@@ -62,11 +62,11 @@ namespace CylaRen.Views.Account
             // Replaces the XAML limit of 25, so a longer stored e-mail still fits.
             emailEntry.MaxLength = 100;
             emailEntry.Text = LocalPref.UserEmail;
-            trainerIDEntry.IsReadOnly = true;
-            trainerIDEntry.MaxLength = 100;
+            trainerNameEntry.IsReadOnly = true;
+            trainerNameEntry.MaxLength = 100;
             // Shows the trainer's name, not the ID. With the parameterless constructor both fields
             // stay empty, so the box is blank and an empty name is sent on submit.
-            trainerIDEntry.Text = _trainerName;
+            trainerNameEntry.Text = _trainerName;
 
             SetNavigationBarColorWhite();
         }

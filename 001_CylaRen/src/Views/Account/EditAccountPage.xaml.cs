@@ -99,12 +99,9 @@ namespace CylaRen.Views.Account
 
         private async void OnSaveAccountButtonClicked(object sender, EventArgs e)
         {
-            bool isConnect = await IsConnectInternet();
-
-            if (isConnect)
+            if (await IsConnectInternet())
             {
-                bool isConfirmed = await this.DisplayAlert(AppResources.AccountEdit, $"{AppResources.AccountUpdate}?", "OK", "Cancel");
-                if (isConfirmed)
+                if (await this.DisplayAlert(AppResources.AccountEdit, $"{AppResources.AccountUpdate}?", "OK", "Cancel"))
                 {
                     UserDialogs.Instance.ShowLoading("", MaskType.None);
 
@@ -117,8 +114,7 @@ namespace CylaRen.Views.Account
 
         private async void OnSavePasswordButtonClicked(object sender, EventArgs e)
         {
-            bool isConfirmed = await this.DisplayAlert(AppResources.AccountEdit, $"{AppResources.PasswordUpdate}?", "OK", "Cancel");
-            if (isConfirmed)
+            if (await this.DisplayAlert(AppResources.AccountEdit, $"{AppResources.PasswordUpdate}?", "OK", "Cancel"))
             {
                 await AnalyticsAppTrackingAsync("OnEditAccount_UpdatePW", "Account", "EditAccount", "EditAccount", "ClickUpdatePassword", "EditAccount", "ClickUpdatePassword", "ClickUpdatePassword");
 
@@ -263,10 +259,8 @@ namespace CylaRen.Views.Account
                 AppFrom = AppDevice.IsMobileApp ? "Mobile" : "Web"
             };
 
-            int index = userTypePicker.SelectedIndex;
-
             string userType;
-            switch (index)
+            switch (userTypePicker.SelectedIndex)
             {
                 case 0: userType = "Home User"; break;
                 case 1: userType = "Club Member"; break;
@@ -329,8 +323,7 @@ namespace CylaRen.Views.Account
 
         private async Task DoResetPassword()
         {
-            var isValid = await ValidatePasswordAsync();
-            if (!isValid)
+            if (!await ValidatePasswordAsync())
             {
                 return;
             }
@@ -395,13 +388,13 @@ namespace CylaRen.Views.Account
         {
             _productChipsFlexLayout.Children.Clear();
 
-            Thickness m = new Thickness(10, 10, 0, -15);
-            const double b = 1;
-            const double r = 20;
+            Thickness margin = new Thickness(10, 10, 0, -15);
+            const double borderWidth = 1;
+            const double cornerRadius = 20;
 
             Label label = new Label
             {
-                Margin = m,
+                Margin = margin,
                 FontSize = 16,
                 FontAttributes = FontAttributes.Bold,
                 TextColor = Color.Black,
@@ -414,9 +407,9 @@ namespace CylaRen.Views.Account
                 Text = "...",
                 TextColor = Color.Black,
 
-                Margin = m,
-                CornerRadius = new Thickness(r),
-                BorderWidth = b,
+                Margin = margin,
+                CornerRadius = new Thickness(cornerRadius),
+                BorderWidth = borderWidth,
                 BorderColor = Color.GhostWhite,
                 BackgroundColor = Color.GhostWhite,
                 HorizontalOptions = LayoutOptions.End,

@@ -77,8 +77,7 @@ namespace CylaRen.Views.Account {
                         LocalPref.UserEmail = email;
                         LocalPref.SetUserID(email);
 
-                        string msg = string.Format(AppResources.ForgotPWMsg, email);
-                        await DisplayAlert(AppResources.ForgotPW, msg, "OK");
+                        await DisplayAlert(AppResources.ForgotPW, string.Format(AppResources.ForgotPWMsg, email), "OK");
                         // Puts the reset page beneath the current root, so popping to the root
                         // leaves it as the new root and drops every page above it, this one
                         // included.
@@ -106,8 +105,7 @@ namespace CylaRen.Views.Account {
             if (!Util.IsValidEmailAddressSyntax(email)) {
                 return;
             }
-            string msg = string.Format(AppResources.ForgotPWMsg, email);
-            await DisplayAlert(AppResources.ForgotPW, msg, "OK");
+            await DisplayAlert(AppResources.ForgotPW, string.Format(AppResources.ForgotPWMsg, email), "OK");
             Navigation.InsertPageBefore(new ResetPasswordPage(), Navigation.NavigationStack.First());
             await Navigation.PopToRootAsync();
         }

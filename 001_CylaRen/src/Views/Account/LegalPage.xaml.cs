@@ -195,16 +195,16 @@ namespace CylaRen.Views.Account
 
 		void ShowLegalText(bool hasAcceptButton = true)
 		{
-			var s = string.Empty;
+			var legalText = string.Empty;
 
-			var pPAppInfo = HoldMe.At.PPAppInfo;
-			if (pPAppInfo != null)
+			var appInfo = HoldMe.At.PPAppInfo;
+			if (appInfo != null)
 			{
 				// The legal text falls back to empty when no app info is held.
-				s = Util.NAToEmpty(pPAppInfo.Legal);
+				legalText = Util.NAToEmpty(appInfo.Legal);
 			}
 
-			var label = new Label { Margin = 10, Text = s, TextColor = Color.Black, LineBreakMode = LineBreakMode.WordWrap };
+			var label = new Label { Margin = 10, Text = legalText, TextColor = Color.Black, LineBreakMode = LineBreakMode.WordWrap };
 			mainStackContent.Children.Add(label);
 
 			if (hasAcceptButton)
@@ -226,13 +226,13 @@ namespace CylaRen.Views.Account
 			{
 				// The top margin and CenterAndExpand keep the accept button well apart from the
 				// view button.
-				var button2 = new Controls.ActionButton(AppResources.Accept)
+				var acceptButton = new Controls.ActionButton(AppResources.Accept)
 				{
 					VerticalOptions = LayoutOptions.CenterAndExpand,
 					Margin = new Thickness(0, 100, 0, 0)
 				};
-				button2.Clicked += OnHaveReadAndAcceptButtonClicked;
-				mainStackContent.Children.Add(button2);
+				acceptButton.Clicked += OnHaveReadAndAcceptButtonClicked;
+				mainStackContent.Children.Add(acceptButton);
 			}
 		}
 

@@ -95,10 +95,10 @@ namespace CylaRen.Views.Account
 
         private async void OnProductChip_Clicked(object sender, EventArgs e)
         {
-            var c = sender as SfChip;
-            if (c != null)
+            var chip = sender as SfChip;
+            if (chip != null)
             {
-                var productName = c.Text;
+                var productName = chip.Text;
 
                 // Chips with empty or "NA" text are ignored, so no removal is offered for them.
                 if (productName.NotEmptyNotNA())
@@ -133,15 +133,15 @@ namespace CylaRen.Views.Account
 
         private bool IsSelectProduct()
         {
-            bool b = false;
+            bool isSelected = false;
 
             // Only a non-empty string selection counts as chosen.
             if (!string.IsNullOrEmpty(productPicker.SelectedItem as string))
             {
-                b = true;
+                isSelected = true;
             }
 
-            return b;
+            return isSelected;
         }
 
         private async Task DoRegisterProduct(bool isSkipRegister = false)
@@ -171,7 +171,7 @@ namespace CylaRen.Views.Account
                     sn = "";
                 }
 
-                var ui = new UserInfo
+                var user = new UserInfo
                 {
                     UserID = userId,
                     ProductName = product,
@@ -179,8 +179,7 @@ namespace CylaRen.Views.Account
                     IsCompleteSignUp = true
                 };
 
-                var restApi = RestApi.Instance;
-                HttpResponseMessage resp = await restApi.RegisterProductAsync(ui);
+                HttpResponseMessage resp = await RestApi.Instance.RegisterProductAsync(user);
 
                 // A null response is treated the same as a failed status and shows the failure
                 // alert.
@@ -232,14 +231,13 @@ namespace CylaRen.Views.Account
             // or "NA".
             if (userId.NotEmptyNotNA() && productName.NotEmptyNotNA())
             {
-                var ui = new UserInfo
+                var user = new UserInfo
                 {
                     UserID = userId,
                     ProductName = productName.Trim()
                 };
 
-                var restApi = RestApi.Instance;
-                HttpResponseMessage resp = await restApi.RemoveProductAsync(ui);
+                HttpResponseMessage resp = await RestApi.Instance.RemoveProductAsync(user);
 
                 if (resp != null && resp.IsSuccessStatusCode)
                 {

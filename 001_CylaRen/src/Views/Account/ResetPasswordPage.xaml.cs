@@ -51,11 +51,10 @@ namespace CylaRen.Views.Account
 
         private async Task DoResetPW()
         {
-            bool isValid = await ValidatePasswordAsync();
-            if (isValid)
+            if (await ValidatePasswordAsync())
             {
 
-                UserInfo ui = new UserInfo
+                UserInfo user = new UserInfo
                 {
                     UserID = LocalPref.UserEmail,
                     Email = LocalPref.UserEmail,
@@ -66,24 +65,24 @@ namespace CylaRen.Views.Account
                 };
 
                 // encrypt password and ret pw
-                ui.Password = FileCryptor.GetInstance.EncryptDES(ui.Password);
-                ui.TempPassword = FileCryptor.GetInstance.EncryptDES(ui.TempPassword);
+                user.Password = FileCryptor.GetInstance.EncryptDES(user.Password);
+                user.TempPassword = FileCryptor.GetInstance.EncryptDES(user.TempPassword);
 
                 // internal use
                 TrackingInfo ti = HoldMe.At.TrackingInfo;
                 if (ti != null)
                 {
-                    ui.Country = ti.Country;
-                    ui.Region = ti.Region;
-                    ui.City = ti.City;
-                    ui.DevicePlatform = ti.DevicePlatform;
-                    ui.DeviceIdiom = ti.DeviceIdiom;
-                    ui.AppVersion = ti.AppVersion;
-                    ui.OSVersion = ti.OSVersion;
+                    user.Country = ti.Country;
+                    user.Region = ti.Region;
+                    user.City = ti.City;
+                    user.DevicePlatform = ti.DevicePlatform;
+                    user.DeviceIdiom = ti.DeviceIdiom;
+                    user.AppVersion = ti.AppVersion;
+                    user.OSVersion = ti.OSVersion;
 
                     // store userid into internal HoldMe for emails, error logging.
-                    HoldMe.At.TrackingInfo.UserEmail = ui.Email;
-                    HoldMe.At.TrackingInfo.UserType = ui.UserType;
+                    HoldMe.At.TrackingInfo.UserEmail = user.Email;
+                    HoldMe.At.TrackingInfo.UserType = user.UserType;
 
                 }
 
@@ -93,24 +92,23 @@ namespace CylaRen.Views.Account
                                                 "ResetPasword", "ClickReset",
                                                 "ClickReset");
 
-                UserInfoResponse uir = await RestApi.Instance.ConfirmTempResetPW_UpdatePasswordAsync(ui);
+                UserInfoResponse response = await RestApi.Instance.ConfirmTempResetPW_UpdatePasswordAsync(user);
 
-                if (uir != null)
+                if (response != null)
                 {
-                    if (uir.ServerResponse != null && uir.ServerResponse.IsSucceeded)
+                    if (response.ServerResponse != null && response.ServerResponse.IsSucceeded)
                     {
                         await DisplayAlert(AppResources.ResetPassword, AppResources.ResetPasswordOK, AppResources.MessageGotIt);
 
                         // insert page before this page (RootPage) then popto root (ie removing the RootPage)
-                        var currentPage = this.Navigation.NavigationStack.FirstOrDefault();
-                        if (currentPage != null)
+                        if (this.Navigation.NavigationStack.FirstOrDefault() != null)
                         {
                             this.Navigation.InsertPageBefore(new LoginPage(11), this.Navigation.NavigationStack.First());
                             await Navigation.PopToRootAsync();
                         }
 
                     }
-                    else if (uir.ServerResponse != null && !uir.ServerResponse.IsSucceeded)
+                    else if (response.ServerResponse != null && !response.ServerResponse.IsSucceeded)
                     {
                         await DisplayAlert(AppResources.ResetPassword, AppResources.ErrorTempPW, AppResources.MessageGotIt);
                     }
@@ -196,8 +194,7 @@ namespace CylaRen.Views.Account
         private async Task DoResetPWTest()
         {
             // insert page before this page (RootPage) then popto root (ie removing the RootPage)
-            var currentPage = this.Navigation.NavigationStack.FirstOrDefault();
-            if (currentPage != null)
+            if (this.Navigation.NavigationStack.FirstOrDefault() != null)
             {
                 this.Navigation.InsertPageBefore(new LoginPage(11), this.Navigation.NavigationStack.First());
                 await Navigation.PopToRootAsync();

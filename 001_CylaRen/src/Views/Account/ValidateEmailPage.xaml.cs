@@ -48,8 +48,8 @@ namespace CylaRen.Views.Account
             emailEntry.MaxLength = 100;
             emailEntry.Text = LocalPref.UserEmail;
 
-            passwordEntry.MaxLength = 6;
-            passwordEntry.Focus();
+            validationCodeEntry.MaxLength = 6;
+            validationCodeEntry.Focus();
 
             // Color for the Navigation bar.
             SetNavigationBarColorBlack();
@@ -62,11 +62,9 @@ namespace CylaRen.Views.Account
 
         async void OnValidateEmailButtonClicked(object sender, EventArgs e)
         {
-            bool connected = await IsConnectInternet();
-
             // With no connection the handler returns silently, before the loading mask is shown,
             // so there is nothing to hide.
-            if (!connected) return;
+            if (!await IsConnectInternet()) return;
 
             // The black mask blocks input until HideLoading, so a second tap cannot submit the
             // code again while the check is running.
@@ -77,11 +75,9 @@ namespace CylaRen.Views.Account
 
         async void OnSkipEmailButtonClicked(object sender, EventArgs e)
         {
-            bool ok = await DisplayAlert(AppResources.ValidateEmail,
+            if (await DisplayAlert(AppResources.ValidateEmail,
                 AppResources.ValidateEmailInstruction,
-                AppResources.Skip, "Cancel");
-
-            if(ok)
+                AppResources.Skip, "Cancel"))
             {
                 // Skipping leads to the same LegalPage as a successful check, with the same
                 // arguments.
@@ -92,11 +88,11 @@ namespace CylaRen.Views.Account
         async Task<bool> ValidateDigitCodeAsync()
         {
             bool ok = false;
-            string s = passwordEntry.Text;
+            string code = validationCodeEntry.Text;
 
             // Six is both the minimum here and the MaxLength set in Init, so only a code of
             // exactly six characters passes.
-            if (!Util.EmptyOrNA(s) && s.Length >= 6)
+            if (!Util.EmptyOrNA(code) && code.Length >= 6)
             {
                 ok = true;
             }
@@ -105,7 +101,7 @@ namespace CylaRen.Views.Account
                 await DisplayAlert(AppResources.ValidateEmail,
                     AppResources.ValidationCodeFailed, "OK");
 
-                passwordEntry.Focus();
+                validationCodeEntry.Focus();
             }
 
             return ok;
@@ -130,7 +126,7 @@ namespace CylaRen.Views.Account
                 {
                     Email = LocalPref.UserEmail,
                     UserID = LocalPref.UserEmail,
-                    TempPassword = passwordEntry.Text.Trim()
+                    TempPassword = validationCodeEntry.Text.Trim()
                 };
 
                 HttpResponseMessage response = await RestApi.Instance.ValidateEmailAddressAsync(info);
