@@ -81,10 +81,10 @@ namespace CylaRen.Views
         /// </summary>
         async void OnChipPlayButton_Clicked(object sender, EventArgs e)
         {
-            ActionButtonIconCircular paButton = sender as ActionButtonIconCircular;
-            if (paButton != null)
+            ActionButtonIconCircular playButton = sender as ActionButtonIconCircular;
+            if (playButton != null)
             {
-                AssetInfo ai = paButton.Tag as AssetInfo;
+                AssetInfo ai = playButton.Tag as AssetInfo;
                 if (ai != null)
                 {
                     await PlayVideoBase(ai, false);
@@ -179,14 +179,14 @@ namespace CylaRen.Views
                                 CardViewFrame rootFrame = cvChip.CardFrame;
                                 if (rootFrame != null)
                                 {
-                                    TapGestureRecognizer gestureReconizer = new TapGestureRecognizer()
+                                    TapGestureRecognizer gestureRecognizer = new TapGestureRecognizer()
                                     {
                                         NumberOfTapsRequired = 1
                                     };
 
-                                    gestureReconizer.Tapped += OnChipGestureReconizer_Tapped;
+                                    gestureRecognizer.Tapped += OnChipGestureReconizer_Tapped;
 
-                                    rootFrame.GestureRecognizers.Add(gestureReconizer);
+                                    rootFrame.GestureRecognizers.Add(gestureRecognizer);
 
                                     // Frames are appended after whatever mainStackContent already
                                     // holds, such as the under-construction label, and are never

@@ -128,7 +128,7 @@ namespace CylaRen.Views
                 };
                 // Columns split 3:5.6:1.4, which is 30%, 56% and 14% of the grid width. The last,
                 // narrow column holds only the play button or playlist icon.
-                ColumnDefinitionCollection ColumnDefinitions = new ColumnDefinitionCollection
+                ColumnDefinitionCollection columnDefinitions = new ColumnDefinitionCollection
                 {
                     new ColumnDefinition {Width = new GridLength(3, GridUnitType.Star)},
                     new ColumnDefinition {Width = new GridLength(5.6, GridUnitType.Star)},
@@ -141,7 +141,7 @@ namespace CylaRen.Views
                 if (AppDevice.IsTablet)
                 {
                     navImageWidth = 100;
-                    ColumnDefinitions[0].Width = new GridLength(navImageWidth, GridUnitType.Absolute);
+                    columnDefinitions[0].Width = new GridLength(navImageWidth, GridUnitType.Absolute);
                 }
 
                 // The negative bottom margin lets the grid extend 10 below the frame's content
@@ -151,7 +151,7 @@ namespace CylaRen.Views
                     RowSpacing = 0,
                     Margin = new Thickness(0, 0, 10, -10),
                     RowDefinitions = rowDefinitions,
-                    ColumnDefinitions = ColumnDefinitions
+                    ColumnDefinitions = columnDefinitions
                 };
                 // The image spans all three rows in column 0, and the title and level span columns
                 // 1 and 2.
@@ -177,10 +177,10 @@ namespace CylaRen.Views
 
                 // Card width is the screen width minus 70, capped at 350. Example: a 411-wide
                 // screen gives 341, and a 768-wide tablet gives 698, which is capped to 350.
-                var screenWidth = HoldMe.At.ScreenWidth - 60 - 10;
-                if (screenWidth >= 350)
+                var cardWidth = HoldMe.At.ScreenWidth - 60 - 10;
+                if (cardWidth >= 350)
                 {
-                    screenWidth = 350;
+                    cardWidth = 350;
                 }
 
                 CardFrame = new CardViewFrame()
@@ -190,7 +190,7 @@ namespace CylaRen.Views
                     Tag2 = assetInfoPlaylist,
                     Tag3 = playlistHeaderInfo,
                     HeightRequest = chipHeight,
-                    WidthRequest = screenWidth
+                    WidthRequest = cardWidth
                 };
             }
 
@@ -238,7 +238,7 @@ namespace CylaRen.Views
                 new RowDefinition {Height = new GridLength(5, GridUnitType.Star)},
                 new RowDefinition {Height = new GridLength(1, GridUnitType.Star)}
             };
-            ColumnDefinitionCollection ColumnDefinitions = new ColumnDefinitionCollection
+            ColumnDefinitionCollection columnDefinitions = new ColumnDefinitionCollection
             {
                 new ColumnDefinition {Width = new GridLength(3, GridUnitType.Star)},
                 new ColumnDefinition {Width = new GridLength(5.6, GridUnitType.Star)}
@@ -249,7 +249,7 @@ namespace CylaRen.Views
                 RowSpacing = 0,
                 Margin = new Thickness(0, 0, 10, -10),
                 RowDefinitions = rowDefinitions,
-                ColumnDefinitions = ColumnDefinitions
+                ColumnDefinitions = columnDefinitions
             };
 
             // A null, empty or "NA" image name falls back to the getting-started image.
@@ -260,7 +260,6 @@ namespace CylaRen.Views
 
             // The resource name is built as "CylaRen.Images." + name + ".png", so imageName must
             // be passed without its extension.
-            var imageNameWithExtension = imageName;
             CachedImageEx navImage = new CachedImageEx
             {
                 RetryCount = 1,
@@ -271,7 +270,7 @@ namespace CylaRen.Views
                 CacheDuration = TimeSpan.FromDays(365),
                 ErrorPlaceholder = "CylaRen.Images.Views.pp_home_gettingstarted_x.png",
 
-                Source = ImageSource.FromResource("CylaRen.Images." + imageNameWithExtension + ".png")
+                Source = ImageSource.FromResource("CylaRen.Images." + imageName + ".png")
             };
 
             int navImageWidth = 120; // the amount of px on the screen for the card's image width
@@ -291,13 +290,13 @@ namespace CylaRen.Views
             if (AppDevice.IsTablet)
             {
                 navImageWidth = 100;
-                ColumnDefinitions[0].Width = new GridLength(navImageWidth, GridUnitType.Absolute);
+                columnDefinitions[0].Width = new GridLength(navImageWidth, GridUnitType.Absolute);
             }
 
-            var screenWidth = HoldMe.At.ScreenWidth - 60 - 10;
-            if (screenWidth >= 350)
+            var cardWidth = HoldMe.At.ScreenWidth - 60 - 10;
+            if (cardWidth >= 350)
             {
-                screenWidth = 350;
+                cardWidth = 350;
             }
 
             grid.Children.Add(navImageBorder, 0, 1, 0, 3);
@@ -310,7 +309,7 @@ namespace CylaRen.Views
             {
                 Content = grid,
                 HeightRequest = chipHeight,
-                WidthRequest = screenWidth
+                WidthRequest = cardWidth
             };
 
             return CardFrame;

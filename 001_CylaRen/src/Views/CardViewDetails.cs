@@ -24,8 +24,8 @@ namespace CylaRen.Views
         public List<ImageEx> SocialImageCollection { get; set; }
         public List<CircularViewImage> TrainerImageCollection { get; set; }
 
-        Thickness margin1 = new Thickness(10, 5, 10, 0);
-        Thickness margin2 = new Thickness(0, 5, 10, 0);
+        Thickness titleMargin = new Thickness(10, 5, 10, 0);
+        Thickness descriptionMargin = new Thickness(0, 5, 10, 0);
 
         /// <summary>
         /// A null asset builds nothing. An inactive asset also leaves CardFrame null, because
@@ -41,29 +41,27 @@ namespace CylaRen.Views
 
         Label MakeLabelTitle(string title)
         {
-            Label label = new Label
+            return new Label
             {
                 Text = title.ToUpper(),
-                Margin = margin1,
+                Margin = titleMargin,
                 TextColor = Color.Black,
                 FontAttributes = FontAttributes.Bold,
             };
-            return label;
         }
         Label MakeLabelTitleDescription(string description)
         {
-            Label label = new Label
+            return new Label
             {
                 Text = description,
-                Margin = margin2,
+                Margin = descriptionMargin,
                 TextColor = Color.Black,
                 LineBreakMode = LineBreakMode.WordWrap,
             };
-            return label;
         }
         ImageEx MakeImage(string imageName, string tagString, object tag)
         {
-            ImageEx imageView = new ImageEx
+            return new ImageEx
             {
                 Source = ImageSource.FromFile(imageName),
                 Tag = tag,
@@ -71,8 +69,6 @@ namespace CylaRen.Views
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center,
             };
-
-            return imageView;
         }
         ImageEx _iconLike;
         ImageEx _iconUnLike;
@@ -130,46 +126,46 @@ namespace CylaRen.Views
                 // The header height is a third of the screen minus 30, and the title text starts
                 // just below its middle. For example, a screen height of 900 gives a height of 270
                 // and a text top margin of 145.
-                double width1 = HoldMe.At.ScreenWidth;
-                double height1 = (HoldMe.At.ScreenHeight / 3) - 30;
-                double marginTop1 = (height1 / 2) + 10;
+                double headerWidth = HoldMe.At.ScreenWidth;
+                double headerHeight = (HoldMe.At.ScreenHeight / 3) - 30;
+                double headerTextTopMargin = (headerHeight / 2) + 10;
                 // Android uses a quarter of the screen plus 35 instead. A screen height of 900
                 // gives 260, with the text starting at 130.
                 if (AppDevice.IsAndroid)
                 {
-                    height1 = (HoldMe.At.ScreenHeight / 4) + 35;
-                    marginTop1 = height1 / 2;
+                    headerHeight = (HoldMe.At.ScreenHeight / 4) + 35;
+                    headerTextTopMargin = headerHeight / 2;
                 }
-                Label label1 = new Label
+                Label headerLabel = new Label
                 {
                     Text = Util.NAToEmpty(assetInfo.BgImageText),
                     TextColor = Color.Black,
                     FontSize = 32,
                     FontAttributes = FontAttributes.Bold,
-                    Margin = new Thickness(10, marginTop1, 0, 0),
+                    Margin = new Thickness(10, headerTextTopMargin, 0, 0),
                     LineBreakMode = LineBreakMode.WordWrap,
                 };
-                SfBorder border1 = new SfBorder
+                SfBorder headerBorder = new SfBorder
                 {
-                    Content = label1,
-                    HeightRequest = height1,
-                    WidthRequest = width1,
+                    Content = headerLabel,
+                    HeightRequest = headerHeight,
+                    WidthRequest = headerWidth,
                     BorderWidth = 0,
                     BorderColor = Color.Transparent,
                     BackgroundColor = Color.Transparent,
                     Margin = HoldMe.At.Margin_CardViewControl,    
                 };
-                int height2 = 65;
-                Color backgroundColor2 = Color.WhiteSmoke;
+                int titleStripHeight = 65;
+                Color titleStripColor = Color.WhiteSmoke;
                 if (AppDevice.IsiOS)
                 {
                     // On these iPhone sizes the title strip is transparent rather than WhiteSmoke.
                     if (AppDevice.IsIPhone58 || AppDevice.IsIPhone61 || AppDevice.IsIPhoneMax)
                     {
-                        backgroundColor2 = Color.Transparent;
+                        titleStripColor = Color.Transparent;
                     }
                 }
-                Label label2 = new Label
+                Label titleLabel = new Label
                 {
                     Text = Util.NAToEmpty(assetInfo.Title),
                     TextColor = Color.Gray,
@@ -178,10 +174,10 @@ namespace CylaRen.Views
                     Margin = new Thickness(10, 15, 0, 5),
                     LineBreakMode = LineBreakMode.WordWrap,
                 };
-                StackLayout stackLayout2 = new StackLayout
+                StackLayout trainerStack = new StackLayout
                 {
                     Margin = new Thickness(0, 10, 10, 0),
-                    HeightRequest = height2,
+                    HeightRequest = titleStripHeight,
                     Orientation = StackOrientation.Horizontal,
                     HorizontalOptions = LayoutOptions.End,
                 };
@@ -192,8 +188,7 @@ namespace CylaRen.Views
                     // part before the first dot, and the whole name if there is no dot. For
                     // example, "anna.png" gives "anna". Empty entries from doubled commas still
                     // produce an image.
-                    char[] delims = new[] { ',' };
-                    string[] trainers = assetInfo.TrainerImageUrl.Split(delims);
+                    string[] trainers = assetInfo.TrainerImageUrl.Split(',');
                     if (trainers != null)
                     {
                         foreach (string trainer in trainers)
@@ -209,39 +204,39 @@ namespace CylaRen.Views
                                 Margin = new Thickness(0, 0, 0, 0),
                                 Tag = name,
                             };
-                            stackLayout2.Children.Add(circularImage);
+                            trainerStack.Children.Add(circularImage);
                             TrainerImageCollection.Add(circularImage);
                         }
                     }
                 }
                 // The column weights 1:6:3 give the title the first seven tenths of the width and
                 // the trainer photos the last three tenths.
-                var column1 = new ColumnDefinitionCollection
+                var titleStripColumns = new ColumnDefinitionCollection
                 {
                     new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
                     new ColumnDefinition { Width = new GridLength(6, GridUnitType.Star) },
                     new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star) },
                 };
 
-                var grid1 = new Grid
+                var titleStripGrid = new Grid
                 {
                     ColumnSpacing = 0,
-                    ColumnDefinitions = column1,
-                    BackgroundColor = backgroundColor2,
+                    ColumnDefinitions = titleStripColumns,
+                    BackgroundColor = titleStripColor,
                 };
                 // The title spans columns 0 and 1. The trainer stack sits in column 2 and is added
                 // only when there are trainers.
-                grid1.Children.Add(label2, 0, 2, 0, 1);  //view, columnIndex, rowIndex
+                titleStripGrid.Children.Add(titleLabel, 0, 2, 0, 1);  //view, columnIndex, rowIndex
                 if (hasTrainers)
                 {
-                    grid1.Children.Add(stackLayout2, 2, 0);  //view, columnIndex, rowIndex
+                    titleStripGrid.Children.Add(trainerStack, 2, 0);  //view, columnIndex, rowIndex
                 }
                 var icon_Share = MakeImage("outline_share_white_36pt", "Share", assetInfo);
                 var icon_PDF = MakeImage("pdf_white_36pt", "GuideDoc", assetInfo);
                 _iconLike = MakeImage("outline_favorite_border_white_48pt", "_likevideo_", assetInfo);
                 _iconUnLike = MakeImage("baseline_favorite_white_48pt", "_unlikevideo_", assetInfo);
                 // The Dummy category gets no share button. SocialImageCollection lists the icons
-                // in the same order they are placed in grid2, including both like icons.
+                // in the same order they are placed in iconGrid, including both like icons.
                 if (!Util.IsSameStringIgnoreCase(assetInfo.CategoryID, "Dummy"))
                 {
                     SocialImageCollection.Add(icon_Share);
@@ -253,23 +248,23 @@ namespace CylaRen.Views
                     SocialImageCollection.Add(icon_PDF);
                 }
                 // All three columns get the same star weight, so they split the width equally
-                // whatever _size works out to.
-                double _size = (width1 - 20) / 3;
-                var column2 = new ColumnDefinitionCollection
+                // whatever iconColumnWidth works out to.
+                double iconColumnWidth = (headerWidth - 20) / 3;
+                var iconColumns = new ColumnDefinitionCollection
                 {
-                    new ColumnDefinition { Width = new GridLength(_size, GridUnitType.Star) },
-                    new ColumnDefinition { Width = new GridLength(_size, GridUnitType.Star) },
-                    new ColumnDefinition { Width = new GridLength(_size, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(iconColumnWidth, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(iconColumnWidth, GridUnitType.Star) },
+                    new ColumnDefinition { Width = new GridLength(iconColumnWidth, GridUnitType.Star) },
                 };
 
-                var grid2 = new Grid
+                var iconGrid = new Grid
                 {
                     ColumnSpacing = 0,
-                    ColumnDefinitions = column2,
+                    ColumnDefinitions = iconColumns,
                 };
                 if (!Util.IsSameStringIgnoreCase(assetInfo.CategoryID, "Dummy"))
                 {
-                    grid2.Children.Add(icon_Share, 0, 0);  //view, columnIndex, rowIndex
+                    iconGrid.Children.Add(icon_Share, 0, 0);  //view, columnIndex, rowIndex
                 }
 
                 // The like and unlike icons share column 1 and start in the not-liked state. For
@@ -279,36 +274,36 @@ namespace CylaRen.Views
                     || Util.IsSameStringIgnoreCase(assetInfo.CategoryID, "REV_HomeUser")
                     || Util.IsSameStringIgnoreCase(assetInfo.CategoryID, "Dummy"))
                 {
-                    grid2.Children.Add(_iconLike, 1, 0);  //view, columnIndex, rowIndex
-                    grid2.Children.Add(_iconUnLike, 1, 0);  //view, columnIndex, rowIndex
+                    iconGrid.Children.Add(_iconLike, 1, 0);  //view, columnIndex, rowIndex
+                    iconGrid.Children.Add(_iconUnLike, 1, 0);  //view, columnIndex, rowIndex
                     _iconLike.IsVisible = true;
                     _iconUnLike.IsVisible = false;
                 }
 
                 if (assetInfo.HasMaterial)
                 {
-                    grid2.Children.Add(icon_PDF, 2, 0);  //view, columnIndex, rowIndex
+                    iconGrid.Children.Add(icon_PDF, 2, 0);  //view, columnIndex, rowIndex
                 }
 
 
 
                 Label label_Level = MakeLabelTitle(AppResources.Level.ToUpper());
-                Label label_Level2 = MakeLabelTitleDescription(Util.NAToDashes(assetInfo.ExLevel));
+                Label label_LevelValue = MakeLabelTitleDescription(Util.NAToDashes(assetInfo.ExLevel));
 
                 Label label_Duration = MakeLabelTitle(AppResources.TitleDuration.ToUpper());
-                Label label_Duration2 = MakeLabelTitleDescription(Util.NAToDashes(assetInfo.Duration));
+                Label label_DurationValue = MakeLabelTitleDescription(Util.NAToDashes(assetInfo.Duration));
 
                 Label label_Equipment = MakeLabelTitle(AppResources.TitleEquipment.ToUpper());
-                Label label_Equipment2 = MakeLabelTitleDescription(Util.NAToDashes(assetInfo.Equipment));
+                Label label_EquipmentValue = MakeLabelTitleDescription(Util.NAToDashes(assetInfo.Equipment));
 
                 Label label_Settings = MakeLabelTitle(AppResources.Settings.ToUpper());
-                Label label_Settings2 = MakeLabelTitleDescription(Util.NAToDashes(assetInfo.Settings));
+                Label label_SettingsValue = MakeLabelTitleDescription(Util.NAToDashes(assetInfo.Settings));
 
                 Label label_Description = MakeLabelTitle(AppResources.TitleDescription.ToUpper());
-                Label label_Description2 = MakeLabelTitleDescription(Util.NAToDashes(assetInfo.Description));
+                Label label_DescriptionValue = MakeLabelTitleDescription(Util.NAToDashes(assetInfo.Description));
                 // The negative top margin pulls the description text up toward its heading, which
                 // sits in the row above.
-                label_Description2.Margin = new Thickness(10, -10, 10, 0);
+                label_DescriptionValue.Margin = new Thickness(10, -10, 10, 0);
 
                 // The label column and the value column split the width 38:62.
                 var column = new ColumnDefinitionCollection
@@ -350,7 +345,7 @@ namespace CylaRen.Views
                         new RowDefinition { Height = new GridLength (410, GridUnitType.Absolute) }
                     };
                 }
-                var grid3 = new Grid
+                var detailsGrid = new Grid
                 {
                     Margin = new Thickness(10, -10, 0, 10),
                     BackgroundColor = Color.White,
@@ -359,37 +354,37 @@ namespace CylaRen.Views
                 };
                 if (Util.IsSameStringIgnoreCase(assetInfo.ProductID, "Plate"))
                 {
-                    grid3.Children.Add(label_Level, 0, 1);
-                    grid3.Children.Add(label_Level2, 1, 1);
-                    grid3.Children.Add(label_Duration, 0, 2);
-                    grid3.Children.Add(label_Duration2, 1, 2);
-                    grid3.Children.Add(label_Equipment, 0, 3);
-                    grid3.Children.Add(label_Equipment2, 1, 3);
-                    grid3.Children.Add(label_Settings, 0, 4);
-                    grid3.Children.Add(label_Settings2, 1, 4);
-                    grid3.Children.Add(label_Description, 0, 5);
-                    grid3.Children.Add(label_Description2, 0, 2, 6, 7);
+                    detailsGrid.Children.Add(label_Level, 0, 1);
+                    detailsGrid.Children.Add(label_LevelValue, 1, 1);
+                    detailsGrid.Children.Add(label_Duration, 0, 2);
+                    detailsGrid.Children.Add(label_DurationValue, 1, 2);
+                    detailsGrid.Children.Add(label_Equipment, 0, 3);
+                    detailsGrid.Children.Add(label_EquipmentValue, 1, 3);
+                    detailsGrid.Children.Add(label_Settings, 0, 4);
+                    detailsGrid.Children.Add(label_SettingsValue, 1, 4);
+                    detailsGrid.Children.Add(label_Description, 0, 5);
+                    detailsGrid.Children.Add(label_DescriptionValue, 0, 2, 6, 7);
                 }
                 else if (Util.IsSameStringIgnoreCase(assetInfo.ProductID, "REV"))
                 {
-                    grid3.Children.Add(label_Level, 0, 1);
-                    grid3.Children.Add(label_Level2, 1, 1);
-                    grid3.Children.Add(label_Duration, 0, 2);
-                    grid3.Children.Add(label_Duration2, 1, 2);
-                    grid3.Children.Add(label_Description, 0, 3);
+                    detailsGrid.Children.Add(label_Level, 0, 1);
+                    detailsGrid.Children.Add(label_LevelValue, 1, 1);
+                    detailsGrid.Children.Add(label_Duration, 0, 2);
+                    detailsGrid.Children.Add(label_DurationValue, 1, 2);
+                    detailsGrid.Children.Add(label_Description, 0, 3);
                     // The description's row span extends past the five defined rows, and the grid
                     // adds implicit rows for the extra span.
-                    grid3.Children.Add(label_Description2, 0, 2, 4, 7);
+                    detailsGrid.Children.Add(label_DescriptionValue, 0, 2, 4, 7);
                 }
                 ScrollView scrollView = new ScrollView
                 {
-                    Content = grid3,
+                    Content = detailsGrid,
                     Orientation = ScrollOrientation.Vertical,
                     Margin = new Thickness(0, 20, 0, 0),
                 };
                 // The panel's height is half the screen, and it scrolls when its content is taller
                 // than that.
-                SfBorder border2 = new SfBorder
+                SfBorder detailsBorder = new SfBorder
                 {
                     Padding = 0,
                     HasShadow = false,
@@ -403,59 +398,59 @@ namespace CylaRen.Views
                 };
 
                 // The rows, in order, are the header, the title strip, a 4-unit divider, a 30-unit
-                // icon bar, and the auto-sized details panel. The header and strip reuse height1
-                // and height2 so the rows match the controls placed in them.
-                var row1 = new RowDefinitionCollection
+                // icon bar, and the auto-sized details panel. The header and strip reuse headerHeight
+                // and titleStripHeight so the rows match the controls placed in them.
+                var cardRows = new RowDefinitionCollection
                 {
-                    new RowDefinition { Height = new GridLength(height1, GridUnitType.Absolute) },
-                    new RowDefinition { Height = new GridLength(height2, GridUnitType.Absolute) },
+                    new RowDefinition { Height = new GridLength(headerHeight, GridUnitType.Absolute) },
+                    new RowDefinition { Height = new GridLength(titleStripHeight, GridUnitType.Absolute) },
                     new RowDefinition { Height = new GridLength(4, GridUnitType.Absolute) },
                     new RowDefinition { Height = new GridLength(30, GridUnitType.Absolute) },
                     new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) },  // scrollView
                 };
-                var grid1_1 = new Grid
+                var cardGrid = new Grid
                 {
                     Margin = new Thickness(0, 0, 0, 10),
-                    RowDefinitions = row1,
+                    RowDefinitions = cardRows,
                 };
 
                 // The 1-unit button is used only as a gradient divider line. Its negative side
                 // margins stretch it past the card edges.
-                SfButton sfButton1 = new SfButton
+                SfButton dividerButton = new SfButton
                 {
                     HeightRequest = 1,
                     Margin = new Thickness(-5, -5, -5, 0),
                     BackgroundGradient = HoldMe.At.PurpleDividerGradientBrush,
                 };
 
-                SfBorder border3 = new SfBorder
+                SfBorder iconBarBorder = new SfBorder
                 {
-                    Content = grid2,
+                    Content = iconGrid,
                     Margin = new Thickness(-5, -8, -5, 0),
                     BorderColor = Color.Transparent,
                     BackgroundColor = Constants.AppColorPrimary,
                 };
 
-                SfBorder border4 = new SfBorder
+                SfBorder detailsOuterBorder = new SfBorder
                 {
-                    Content = border2,
+                    Content = detailsBorder,
                     Margin = new Thickness(-5, -10, -5, -5),
                     BorderColor = Color.Transparent,
                     BackgroundColor = Constants.AppColorPrimary,
                 };
 
 
-                grid1_1.Children.Add(border1, 0, 0);
-                grid1_1.Children.Add(grid1, 0, 1);
-                grid1_1.Children.Add(sfButton1, 0, 2);
-                grid1_1.Children.Add(border3, 0, 3);
-                grid1_1.Children.Add(border4, 0, 4);
+                cardGrid.Children.Add(headerBorder, 0, 0);
+                cardGrid.Children.Add(titleStripGrid, 0, 1);
+                cardGrid.Children.Add(dividerButton, 0, 2);
+                cardGrid.Children.Add(iconBarBorder, 0, 3);
+                cardGrid.Children.Add(detailsOuterBorder, 0, 4);
 
                 // The frame is 50 units taller than the screen, which leaves room for the negative
                 // margins and the panel's overflow.
                 CardFrame = new CardViewFrame
                 {
-                    Content = grid1_1,
+                    Content = cardGrid,
                     Tag = assetInfo,
                     CornerRadius = 0,
                     BorderWidth = 0,

@@ -38,8 +38,7 @@ namespace CylaRen.Views
 
         private ImageEx MakeImageLogo(ImageSource imageSource)
         {
-            var newImage = new ImageEx() { Source = imageSource, Aspect = Aspect.AspectFit };
-            return newImage;
+            return new ImageEx() { Source = imageSource, Aspect = Aspect.AspectFit };
         }
 
         /// <summary>
@@ -64,30 +63,30 @@ namespace CylaRen.Views
         {
             if (aiList != null && aiList.Count > 0)
             {
-                var ai0 = aiList[0];
-                if (ai0 != null && ai0.IsActive)
+                var firstAsset = aiList[0];
+                if (firstAsset != null && firstAsset.IsActive)
                 {
                     if (playlistHeaderInfo != null)
                     {
                         // Written before any view is built, so the category is copied even if a
                         // later step throws.
-                        playlistHeaderInfo.CategoryID = ai0.CategoryID;
+                        playlistHeaderInfo.CategoryID = firstAsset.CategoryID;
                     }
 
                     // Embedded resource names are prefixed with the assembly namespace and folder;
                     // a renamed folder makes these images load blank.
-                    var resourceName = "CylaRen.Images.";
+                    var resourcePrefix = "CylaRen.Images.";
 
                     // Social Logos
-                    FacebookLogo = MakeImageLogo(ImageSource.FromResource(resourceName + "facebook_social_logo_2_60x.png"));
-                    TwitterLogo = MakeImageLogo(ImageSource.FromResource(resourceName + "twitter_social_logo_2_60x.png"));
-                    InstagramLogo = MakeImageLogo(ImageSource.FromResource(resourceName + "instagram_social_logo_2_60x.png"));
-                    YoutubeLogo = MakeImageLogo(ImageSource.FromResource(resourceName + "youtube_social_logo_2_60x.png"));
+                    FacebookLogo = MakeImageLogo(ImageSource.FromResource(resourcePrefix + "facebook_social_logo_2_60x.png"));
+                    TwitterLogo = MakeImageLogo(ImageSource.FromResource(resourcePrefix + "twitter_social_logo_2_60x.png"));
+                    InstagramLogo = MakeImageLogo(ImageSource.FromResource(resourcePrefix + "instagram_social_logo_2_60x.png"));
+                    YoutubeLogo = MakeImageLogo(ImageSource.FromResource(resourcePrefix + "youtube_social_logo_2_60x.png"));
 
                     // The wide first column stays empty and pushes the four logos to the right
                     // edge; with 7 + 4 × 0.6 = 9.4 stars, each logo gets about 6% of the width
                     // left after spacing.
-                    var grid00ColumnDefs = new ColumnDefinitionCollection()
+                    var logoGridColumnDefs = new ColumnDefinitionCollection()
                         {
                             new ColumnDefinition { Width = new GridLength(7, GridUnitType.Star)},
                             new ColumnDefinition { Width = new GridLength(0.6, GridUnitType.Star)},
@@ -95,16 +94,16 @@ namespace CylaRen.Views
                             new ColumnDefinition { Width = new GridLength(0.6, GridUnitType.Star)},
                             new ColumnDefinition { Width = new GridLength(0.6, GridUnitType.Star)}
                         };
-                    var grid00 = new Grid
+                    var logoGrid = new Grid
                     {
                         ColumnSpacing = 10,
-                        ColumnDefinitions = grid00ColumnDefs
+                        ColumnDefinitions = logoGridColumnDefs
                     };
                     // Columns 1 to 4 take the logos in this order; column 0 gets no child.
-                    grid00.Children.Add(FacebookLogo, 1, 0);
-                    grid00.Children.Add(TwitterLogo, 2, 0);
-                    grid00.Children.Add(InstagramLogo, 3, 0);
-                    grid00.Children.Add(YoutubeLogo, 4, 0);
+                    logoGrid.Children.Add(FacebookLogo, 1, 0);
+                    logoGrid.Children.Add(TwitterLogo, 2, 0);
+                    logoGrid.Children.Add(InstagramLogo, 3, 0);
+                    logoGrid.Children.Add(YoutubeLogo, 4, 0);
 
                     SfChip chip = new SfChip()
                     {
@@ -121,7 +120,7 @@ namespace CylaRen.Views
 
                     Label mainText = new Label()
                     {
-                        Text = Util.NAToEmpty(ai0.BgImageText),
+                        Text = Util.NAToEmpty(firstAsset.BgImageText),
                         TextColor = Color.Black,
                         Margin = new Thickness(0),
                         FontSize = 32,
@@ -129,7 +128,7 @@ namespace CylaRen.Views
                         LineBreakMode = LineBreakMode.WordWrap
                     };
 
-                    var topLabelNDuration = new StackLayout()
+                    var topAreaStack = new StackLayout()
                     {
                         HorizontalOptions = LayoutOptions.Start
                     };
@@ -138,19 +137,19 @@ namespace CylaRen.Views
                     if (AppDevice.IsAndroid)
                     {
                         mainText.FontSize = 26;
-                        grid00.Margin = new Thickness(0, 0, 10, 30);
-                        topLabelNDuration.Margin = new Thickness(20, 10, 0, 0);
+                        logoGrid.Margin = new Thickness(0, 0, 10, 30);
+                        topAreaStack.Margin = new Thickness(20, 10, 0, 0);
                     }
                     else if (AppDevice.IsiOS)
                     {
-                        grid00.Margin = new Thickness(0, 0, 35, 30);
-                        topLabelNDuration.Margin = new Thickness(20, 10, 0, 0);
+                        logoGrid.Margin = new Thickness(0, 0, 35, 30);
+                        topAreaStack.Margin = new Thickness(20, 10, 0, 0);
                     }
 
                     // Order of adding sets the vertical order: logos, then chip, then title.
-                    topLabelNDuration.Children.Add(grid00);
-                    topLabelNDuration.Children.Add(chipGroup);
-                    topLabelNDuration.Children.Add(mainText);
+                    topAreaStack.Children.Add(logoGrid);
+                    topAreaStack.Children.Add(chipGroup);
+                    topAreaStack.Children.Add(mainText);
 
                     double headerWidth = HoldMe.At.ScreenWidth;
                     // The top area is a quarter of the screen height, e.g. 800 gives 200.
@@ -159,7 +158,7 @@ namespace CylaRen.Views
 
                     var headerBorderArea = new SfBorderEx
                     {
-                        Content = topLabelNDuration,
+                        Content = topAreaStack,
                         HeightRequest = headerHeight,
                         WidthRequest = headerWidth,
                         BorderWidth = 0,
@@ -187,27 +186,27 @@ namespace CylaRen.Views
                     };
 
                     // The icon, caption and button split the strip 1 : 6 : 3 of its width.
-                    var topGrid00ColumnDefs = new ColumnDefinitionCollection()
+                    var botGridColumnDefs = new ColumnDefinitionCollection()
                         {
                             new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star)},
                             new ColumnDefinition { Width = new GridLength(6, GridUnitType.Star)},
                             new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star)}
                         };
-                    var topGrid00 = new Grid
+                    var botGrid = new Grid
                     {
                         ColumnSpacing = 0,
-                        ColumnDefinitions = topGrid00ColumnDefs,
+                        ColumnDefinitions = botGridColumnDefs,
                         BackgroundColor = botBgColor
                     };
-                    topGrid00.Children.Add(iconSub, 0, 0);
+                    botGrid.Children.Add(iconSub, 0, 0);
                     // This overload takes left, right, top, bottom, so the caption covers column 1
                     // only, in row 0.
-                    topGrid00.Children.Add(lblSub, 1, 2, 0, 1);
-                    topGrid00.Children.Add(StartButton, 2, 0);
+                    botGrid.Children.Add(lblSub, 1, 2, 0, 1);
+                    botGrid.Children.Add(StartButton, 2, 0);
 
                     // Both rows are absolute, so the top area and the strip keep fixed heights
                     // whatever their content needs.
-                    var gridColumnDefs = new RowDefinitionCollection()
+                    var containerGridRowDefs = new RowDefinitionCollection()
                         {
                             new RowDefinition { Height = new GridLength(headerHeight, GridUnitType.Absolute)},
                             new RowDefinition { Height = new GridLength(botHeight, GridUnitType.Absolute)}
@@ -216,11 +215,11 @@ namespace CylaRen.Views
                     {
                         RowSpacing = 4,
                         Margin = new Thickness(0, 0, 0, 10),
-                        RowDefinitions = gridColumnDefs
+                        RowDefinitions = containerGridRowDefs
                     };
 
                     containerGrid.Children.Add(headerBorderArea, 0, 0);
-                    containerGrid.Children.Add(topGrid00, 0, 1);
+                    containerGrid.Children.Add(botGrid, 0, 1);
 
                     // The frame height adds the two rows and the row spacing of 4; with 200 for
                     // the top it is 200 + 65 + 4 = 269. Change either spacing or heights together

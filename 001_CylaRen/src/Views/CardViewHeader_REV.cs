@@ -43,12 +43,12 @@ namespace CylaRen.Views
         {
             if (aiList != null && aiList.Count > 0)
             {
-                var ai0 = aiList[0];
-                if (ai0 != null && ai0.IsActive)
+                var firstAsset = aiList[0];
+                if (firstAsset != null && firstAsset.IsActive)
                 {
                     if (playlistHeaderInfo != null)
                     {
-                        playlistHeaderInfo.CategoryID = ai0.CategoryID;
+                        playlistHeaderInfo.CategoryID = firstAsset.CategoryID;
                     }
 
                     SfChip chip = new SfChip()
@@ -81,26 +81,26 @@ namespace CylaRen.Views
                         mainText.Text = "欢迎来到 \nVibrafit® REV™";
                     }
 
-                    var topLabelNDuration = new StackLayout()
+                    var topAreaStack = new StackLayout()
                     {
                         HorizontalOptions = LayoutOptions.Start
                     };
                     if (AppDevice.IsAndroid)
                     {
                         mainText.FontSize = 26;
-                        topLabelNDuration.Margin = new Thickness(20, 10, 0, 0);
+                        topAreaStack.Margin = new Thickness(20, 10, 0, 0);
                         // Replaces the margin set on the line above, so Android gets a top margin
                         // of 80.
-                        topLabelNDuration.Margin = new Thickness(20, 80, 0, 0);
+                        topAreaStack.Margin = new Thickness(20, 80, 0, 0);
                     }
                     else if (AppDevice.IsiOS)
                     {
-                        topLabelNDuration.Margin = new Thickness(20, 10, 0, 0);
+                        topAreaStack.Margin = new Thickness(20, 10, 0, 0);
                     }
 
                     // No logo row here, so the chip sits at the top of the area.
-                    topLabelNDuration.Children.Add(chipGroup);
-                    topLabelNDuration.Children.Add(mainText);
+                    topAreaStack.Children.Add(chipGroup);
+                    topAreaStack.Children.Add(mainText);
 
                     // The top area is a third of the screen height less 20, e.g. 900 gives 280.
                     double headerHeight = HoldMe.At.ScreenHeight / 3 - 20;
@@ -109,7 +109,7 @@ namespace CylaRen.Views
 
                     var headerBorderArea = new SfBorderEx
                     {
-                        Content = topLabelNDuration,
+                        Content = topAreaStack,
                         HeightRequest = headerHeight,
                         WidthRequest = headerWidth,
                         BorderWidth = 0,
@@ -134,25 +134,25 @@ namespace CylaRen.Views
                         Margin = new Thickness(15, 15, 10, 15)
                     };
 
-                    var topGrid00ColumnDefs = new ColumnDefinitionCollection()
+                    var botGridColumnDefs = new ColumnDefinitionCollection()
                         {
                             new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star)},
                             new ColumnDefinition { Width = new GridLength(6, GridUnitType.Star)},
                             new ColumnDefinition { Width = new GridLength(3, GridUnitType.Star)}
                         };
-                    var topGrid00 = new Grid
+                    var botGrid = new Grid
                     {
                         ColumnSpacing = 0,
-                        ColumnDefinitions = topGrid00ColumnDefs,
+                        ColumnDefinitions = botGridColumnDefs,
                         BackgroundColor = botBgColor
                     };
-                    topGrid00.Children.Add(iconSub, 0, 0);
+                    botGrid.Children.Add(iconSub, 0, 0);
                     // Arguments are left, right, top, bottom, so the caption covers column 1 in
                     // row 0.
-                    topGrid00.Children.Add(lblSub, 1, 2, 0, 1);
-                    topGrid00.Children.Add(StartButton, 2, 0);
+                    botGrid.Children.Add(lblSub, 1, 2, 0, 1);
+                    botGrid.Children.Add(StartButton, 2, 0);
 
-                    var gridColumnDefs = new RowDefinitionCollection()
+                    var containerGridRowDefs = new RowDefinitionCollection()
                         {
                             new RowDefinition { Height = new GridLength(headerHeight, GridUnitType.Absolute)},
                             new RowDefinition { Height = new GridLength(botHeight, GridUnitType.Absolute)}
@@ -161,11 +161,11 @@ namespace CylaRen.Views
                     {
                         RowSpacing = 4,
                         Margin = new Thickness(0, 0, 0, 10),
-                        RowDefinitions = gridColumnDefs
+                        RowDefinitions = containerGridRowDefs
                     };
 
                     containerGrid.Children.Add(headerBorderArea, 0, 0);
-                    containerGrid.Children.Add(topGrid00, 0, 1);
+                    containerGrid.Children.Add(botGrid, 0, 1);
 
                     // Height sums the rows and the spacing of 4; with 280 for the top it is 280 +
                     // 65 + 4 = 349.

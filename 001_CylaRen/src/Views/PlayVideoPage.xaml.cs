@@ -60,11 +60,6 @@ namespace CylaRen.Views
                     else
                         _videoView.Margin = new Thickness(-45, -45, -45, -25);
                 }
-                _ = AppDevice.IsTablet;
-            }
-            else if(AppDevice.IsAndroid)
-            {
-                _ = AppDevice.IsPhone;
             }
         }
 
@@ -160,30 +155,30 @@ namespace CylaRen.Views
 
             if (assetInfo != null && Util.NotEmptyNotNA(assetInfo.VideoUrl))
             {
-                string uri_manifest = assetInfo.VideoUrl;
+                string normalizedUrl = assetInfo.VideoUrl;
 
                 // Only manifest URLs get a format suffix. iOS gets an HLS (m3u8) variant and
                 // Android a DASH (mpd) variant, and the media type set below must match that
                 // suffix.
-                if (uri_manifest.Contains("manifest"))
+                if (normalizedUrl.Contains("manifest"))
                 {
                     if (AppDevice.IsiOS)
-                        uri_manifest += "(format=m3u8-aapl).m3u8";
+                        normalizedUrl += "(format=m3u8-aapl).m3u8";
                     else if (AppDevice.IsAndroid)
-                        uri_manifest += "(format=mpd-time-csf).mpd";
+                        normalizedUrl += "(format=mpd-time-csf).mpd";
 
                     bool isOk = true;
                     try
                     {
-                        IMediaItem mediaUri = await CrossMediaManager.Current.Extractor.CreateMediaItem(uri_manifest);
-                        if (mediaUri != null)
+                        IMediaItem mediaItem = await CrossMediaManager.Current.Extractor.CreateMediaItem(normalizedUrl);
+                        if (mediaItem != null)
                         {
                             if (AppDevice.IsiOS)
-                               mediaUri.MediaType = MediaType.Hls;
+                               mediaItem.MediaType = MediaType.Hls;
                             else if (AppDevice.IsAndroid)
-                               mediaUri.MediaType = MediaType.Dash;
+                               mediaItem.MediaType = MediaType.Dash;
 
-                            await CrossMediaManager.Current.Play(mediaUri);
+                            await CrossMediaManager.Current.Play(mediaItem);
                         }
                     }
                     catch (Exception)
@@ -204,9 +199,9 @@ namespace CylaRen.Views
                         }
                     }
                 }
-                else if (Util.IsSameStringIgnoreCase(System.IO.Path.GetExtension(uri_manifest), ".mp4"))
+                else if (Util.IsSameStringIgnoreCase(System.IO.Path.GetExtension(normalizedUrl), ".mp4"))
                 {
-                    await CrossMediaManager.Current.Play(uri_manifest);
+                    await CrossMediaManager.Current.Play(normalizedUrl);
                 }
 
                 // Tracking info is captured once per page, from the shared UserViewVideoInfo
@@ -220,7 +215,7 @@ namespace CylaRen.Views
                     _userVideoInfo.VideoID = assetInfo.VideoID;
                     _userVideoInfo.VideoName = assetInfo.VideoName;
                     // The recorded URL is the one with the format suffix when a manifest was used.
-                    _userVideoInfo.VideoUrl = uri_manifest;
+                    _userVideoInfo.VideoUrl = normalizedUrl;
                 }
 
                 // This subscription is removed in StopVideo when the page disappears.

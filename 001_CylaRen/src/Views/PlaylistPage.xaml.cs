@@ -63,8 +63,6 @@ namespace CylaRen.Views
         {
             base.OnAppearing();
             SetNavigationBarColorWhite();
-
-            bool yes = this.IsProductREV;
         }
 
         /// <summary>
@@ -91,7 +89,6 @@ namespace CylaRen.Views
                     AssetInfo assetInfo = button.Tag as AssetInfo;
                     if (assetInfo != null)
                     {
-                        FormsVideoLibrary.UriVideoSource source = new FormsVideoLibrary.UriVideoSource() { Uri = assetInfo.VideoUrl };
                         // The analytics event is sent only after the playback call returns, so a
                         // failure there skips the tracking.
                         await PlayVideoBase(assetInfo, false);
@@ -125,7 +122,6 @@ namespace CylaRen.Views
                     AssetInfo assetInfo = button.Tag as AssetInfo;
                     if (assetInfo != null)
                     {
-                        FormsVideoLibrary.UriVideoSource source = new FormsVideoLibrary.UriVideoSource() { Uri = assetInfo.VideoUrl };
                         await PlayVideoBase(assetInfo, false);
 
                         if (IsProductREV)
@@ -149,7 +145,6 @@ namespace CylaRen.Views
                         AssetInfo assetInfo = frame.Tag as AssetInfo;
                         if (assetInfo != null)
                         {
-                            assetInfo = (AssetInfo)frame.Tag;
                             await Navigation.PushAsync(new DetailsPage(assetInfo, null, 11));
 
                             // Tracking waits until the details page has been pushed. The tag ID is

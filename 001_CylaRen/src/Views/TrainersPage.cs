@@ -148,8 +148,7 @@ namespace CylaRen.Views
             {
                 if (cvf != null)
                 {
-                    object obj = cvf.Tag;
-                    TrainerInfo trainerInfo = obj as TrainerInfo;
+                    TrainerInfo trainerInfo = cvf.Tag as TrainerInfo;
                     if (trainerInfo != null)
                     {
                         if (trainerInfo != null)
@@ -175,8 +174,7 @@ namespace CylaRen.Views
             {
                 if (cvf != null)
                 {
-                    object obj = cvf.Tag;
-                    TrainerInfo trainerInfo = obj as TrainerInfo;
+                    TrainerInfo trainerInfo = cvf.Tag as TrainerInfo;
                     if (trainerInfo != null)
                     {
                         if (trainerInfo != null)
@@ -268,13 +266,13 @@ namespace CylaRen.Views
         {
           
            
-            List<TrainerInfo> trailnerList = await HoldMe.At.GetAllTrainerInfoAsync();
-            if (trailnerList != null)
+            List<TrainerInfo> trainerList = await HoldMe.At.GetAllTrainerInfoAsync();
+            if (trainerList != null)
             {
-                if (trailnerList.Count > 0)
+                if (trainerList.Count > 0)
                 {
                     string bio = "NA";
-                    foreach (var ti in trailnerList)
+                    foreach (var ti in trainerList)
                     {
                         if (ti.IsVirtualCoach)
                         {
@@ -298,7 +296,7 @@ namespace CylaRen.Views
 
                     // This loop has no IsVirtualCoach filter, so every trainer, including each
                     // virtual coach, also gets a card in the trainers list.
-                    foreach (var ti in trailnerList)
+                    foreach (var ti in trainerList)
                     { 
                        
                         bio = GetTrainerBio(ti, false);
