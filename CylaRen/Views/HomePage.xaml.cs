@@ -2314,7 +2314,6 @@ namespace CylaRen.Views
         private Notification OnOneSignal_NotificationReceived(Notification notification)
         {            
             // The group message is logged as the final analytics field for received notifications.
-
             AnalyticsAppTrackingAsync("OnPushNormal_Received", "PushReceived", "NormalPush", "NormalPushReceived", "NoPage", "NoPage", "NoPage", notification.groupMessage);
 
             // The notification is returned unchanged, so OneSignal still displays it in the
