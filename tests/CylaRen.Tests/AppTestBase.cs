@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
-using CylaRen.DB;
 using CylaRen.Helpers;
 using CylaRen.Host;
 using CylaRen.Host.Platform;
@@ -71,9 +70,6 @@ namespace CylaRen.Tests
             LocalPref.SetAccessToken(resp.AccessToken);
             LocalPref.SetIsLoggedIn(true);
             Start().Wait();
-            // A sync writes the catalogue's version row last; the pages rebuild after it.
-            App.RunUntil(() => Task.Run(AppDB.Instance.GetAssetDbVersionAsync).Result?.DBversion == Server.Catalog.Version);
-            App.Wait();
             return email;
         }
 

@@ -99,7 +99,10 @@ namespace CylaRen.Tests
         {
             WithAssets(() =>
             {
-                Assert.Contains("REV Warm-Up Ride", Home());
+                // The start's sync adds the Recommended class; the page rebuilds after it.
+                Home();
+                Assert.True(App.WaitFor("REV Warm-Up Ride"), App.Screen());
+                App.Wait();
                 Assert.Contains("[tap] REV Long Climb", Do("tap Pilates"));
 
                 Do("tab REV");
