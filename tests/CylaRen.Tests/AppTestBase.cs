@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
+using CylaRen.DB;
 using CylaRen.Helpers;
 using CylaRen.Host;
 using CylaRen.Host.Platform;
@@ -55,7 +56,7 @@ namespace CylaRen.Tests
 
         /// <summary>
         /// Makes an account on the backend, stores its session as sign-up does, and starts the
-        /// app; the app's catalogue sync is let finish. Returns the e-mail.
+        /// app on the server's catalogue, as after a sync at an earlier start. Returns the e-mail.
         /// </summary>
         protected string StartSignedIn(string password = "Secret123")
         {
@@ -69,8 +70,26 @@ namespace CylaRen.Tests
             LocalPref.SetUserType(resp.UserType);
             LocalPref.SetAccessToken(resp.AccessToken);
             LocalPref.SetIsLoggedIn(true);
+            SyncCatalogue();
             Start().Wait();
             return email;
+        }
+
+        /// <summary>
+        /// Runs the app's start sync (RestApi, UpdateDB) before the start, so that no sync
+        /// rebuilds the pages while a test touches them.
+        /// </summary>
+        protected void SyncCatalogue()
+        {
+            App?.Dispose();
+            AndroidHead.UseBackend(Server.Server.BaseUrl);
+            TestEnvironment.OnMainLoop(async () =>
+            {
+                if (await RestApi.Instance.ShouldUpdateDBAsync())
+                {
+                    Assert.True(await UpdateDB.Instance.DoSyncDatabase(false), AppDB.Instance.StatusMessage);
+                }
+            });
         }
 
         protected static string NewEmail()

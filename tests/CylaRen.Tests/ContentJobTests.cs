@@ -99,10 +99,7 @@ namespace CylaRen.Tests
         {
             WithAssets(() =>
             {
-                // The start's sync adds the Recommended class; the page rebuilds after it.
-                Home();
-                Assert.True(App.WaitFor("REV Warm-Up Ride"), App.Screen());
-                App.Wait();
+                Assert.Contains("REV Warm-Up Ride", Home());
                 Assert.Contains("[tap] REV Long Climb", Do("tap Pilates"));
 
                 Do("tab REV");

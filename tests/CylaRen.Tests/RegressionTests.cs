@@ -1,9 +1,11 @@
 using System;
 using System.Globalization;
 using System.Text.Json.Nodes;
+using CylaRen.DB;
 using CylaRen.Helpers;
 using CylaRen.Localize;
 using Plugin.Multilingual;
+using Xamarin.Forms;
 using Xunit;
 
 namespace CylaRen.Tests
@@ -18,8 +20,13 @@ namespace CylaRen.Tests
         [Fact]
         public void TheTrainersTabKeepsItsHeadingsAfterTheStartSync()
         {
-            Server.Catalog.Version = Guid.NewGuid().ToString("N");
             StartSignedIn();
+            Server.Catalog.Version = Guid.NewGuid().ToString("N");
+            bool synced = false;
+            MessagingCenter.Subscribe<UpdateDB, bool>(this, "_updateDBTrainers_", (sender, isUpdateDbAndUI) => synced = true);
+            Start();
+            Assert.True(App.RunUntil(() => synced, 20000), "the start's sync did not end");
+            MessagingCenter.Unsubscribe<UpdateDB, bool>(this, "_updateDBTrainers_");
 
             string screen = Do("tab Trainers");
             Assert.Contains("Virtual Coaches", screen);
