@@ -79,9 +79,8 @@ namespace CylaRen.Tests
         /// Runs the app's start sync (RestApi, UpdateDB) before the start, so that no sync
         /// rebuilds the pages while a test touches them.
         /// </summary>
-        protected void SyncCatalogue()
+        private void SyncCatalogue()
         {
-            App?.Dispose();
             AndroidHead.UseBackend(Server.Server.BaseUrl);
             TestEnvironment.OnMainLoop(async () =>
             {
