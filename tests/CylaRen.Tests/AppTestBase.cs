@@ -91,6 +91,17 @@ namespace CylaRen.Tests
             });
         }
 
+        /// <summary>
+        /// Runs the app's catalogue sync in the running app once its pages are up, as the start
+        /// does when the server has a new catalogue version; fails when the sync fails.
+        /// </summary>
+        protected void SyncInTheApp()
+        {
+            Assert.True(App.Wait(), "the app did not settle");
+            Task<bool> sync = UpdateDB.Instance.DoSyncDatabase(true);
+            Assert.True(App.RunUntil(() => sync.IsCompleted, 20000) && sync.Result, "the sync failed: " + AppDB.Instance.StatusMessage);
+        }
+
         protected static string NewEmail()
         {
             return "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";

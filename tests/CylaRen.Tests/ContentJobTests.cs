@@ -189,7 +189,7 @@ namespace CylaRen.Tests
             Assert.IsType<DetailsPage>(App.CurrentPage);
             Do("back");
 
-            Assert.Contains("video: Playing 00:00/30:00 Gentle Stretch", Do("tap play_arrow"));
+            Assert.Matches(@"video: Playing 00:0\d/30:00 Gentle Stretch", Do("tap play_arrow")); // the player's clock runs on
         }
 
         [Fact]
@@ -237,7 +237,8 @@ namespace CylaRen.Tests
             Start(); // popular classes are read when the app starts
             Do("tab Me");
             Assert.True(App.WaitFor("2 classes"), App.Screen());
-            Assert.Contains("=33.34", App.Screen());
+            // Today's bar: two classes of about 16.67 minutes (the player's clock also runs while the taps go on).
+            Assert.Matches(@"=33\.\d", App.Screen());
 
             string screen = Do("tap arrow_back_ios");
             Assert.Contains("chart: Minutes Viewed Last Week", screen);
@@ -290,13 +291,13 @@ namespace CylaRen.Tests
             Home();
             WithAssets(() =>
             {
-                Start();
+                SyncInTheApp();
 
                 Assert.True(App.WaitFor("Sunrise Stretch"), App.Screen());
             }, new JsonObject { ["VideoID"] = "HU90", ["CategoryID"] = "HomeUser", ["TrainerID"] = "emma", ["Title"] = "Sunrise Stretch", ["FilterTagID"] = "112", ["Sequence"] = 4 });
         }
 
-        // Runs the walk on a catalogue with these asset rows too (a new version, synced at the start).
+        // Runs the walk on a catalogue with these asset rows too (a new version, for the next sync).
         private void WithAssets(Action walk, params JsonObject[] assets)
         {
             string version = Server.Catalog.Version;

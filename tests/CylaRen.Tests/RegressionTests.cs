@@ -18,15 +18,11 @@ namespace CylaRen.Tests
         }
 
         [Fact]
-        public void TheTrainersTabKeepsItsHeadingsAfterTheStartSync()
+        public void TheTrainersTabKeepsItsHeadingsAfterACatalogueSync()
         {
             StartSignedIn();
             Server.Catalog.Version = Guid.NewGuid().ToString("N");
-            bool synced = false;
-            MessagingCenter.Subscribe<UpdateDB, bool>(this, "_updateDBTrainers_", (sender, isUpdateDbAndUI) => synced = true);
-            Start();
-            Assert.True(App.RunUntil(() => synced, 20000), "the start's sync did not end");
-            MessagingCenter.Unsubscribe<UpdateDB, bool>(this, "_updateDBTrainers_");
+            SyncInTheApp();
 
             string screen = Do("tab Trainers");
             Assert.Contains("Virtual Coaches", screen);

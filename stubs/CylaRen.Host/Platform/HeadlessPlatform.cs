@@ -48,6 +48,7 @@ namespace CylaRen.Host.Platform
             DependencyService.Register<ISystemResourcesProvider, HeadlessSystemResources>();
             DependencyService.Register<IDeserializer, HeadlessDeserializer>();
             HttpWatch.Start();
+            TaskWatch.Start();
         }
 
         /// <summary>
@@ -69,7 +70,7 @@ namespace CylaRen.Host.Platform
             Device.PlatformServices = services;
             var ticker = (HeadlessTicker)services.CreateTicker();
             Ticker.SetDefault(ticker);
-            loop.IsBusy = () => services.UnfiredTimers > 0 || HttpWatch.InFlight > 0 || ticker.IsRunning;
+            loop.IsBusy = () => services.UnfiredTimers > 0 || HttpWatch.InFlight > 0 || TaskWatch.InFlight > 0 || ticker.IsRunning;
             Current = new HeadlessApp(loop, services);
             Current.Launch(createApp);
             return Current;
