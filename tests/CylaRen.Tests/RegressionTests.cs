@@ -1,11 +1,9 @@
 using System;
 using System.Globalization;
 using System.Text.Json.Nodes;
-using CylaRen.DB;
 using CylaRen.Helpers;
 using CylaRen.Localize;
 using Plugin.Multilingual;
-using Xamarin.Forms;
 using Xunit;
 
 namespace CylaRen.Tests
